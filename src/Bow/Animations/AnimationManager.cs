@@ -1,0 +1,94 @@
+using LuaFramework;
+using Bow.Util;
+using UnityEngine;
+using System.Collections.Generic;
+using System.Collections;
+
+namespace Bow.Animations
+{  
+
+    public class AnimationManager
+    {
+        public delegate void AnimationOverCallback();
+        /// <summary>
+        /// Holds a single callback. Each PlayAnimation call replaces it, and it is read only when
+        /// the delay ends, so an earlier animation's timer calls the latest callback, or none if
+        /// null was passed last.
+        /// </summary>
+        AnimationOverCallback m_callback ;
+
+
+        Dictionary<string, GameObject> m_animationDic;
+        static AnimationManager _instance;
+        private AnimationManager()
+        {
+            m_animationDic = new Dictionary<string, GameObject>();
+        }
+
+        /// <summary>
+        /// Returns the pooled object, which goes back to the pool after delTime seconds (2 by
+        /// default). Do not hold it past that.
+        /// </summary>
+        internal GameObject PlayAnimation(AnimationType type, string name, float delTime = 2,AnimationOverCallback callback = null)
+        {
+            Transform parent = null;
+            GameObject animation = null;
+            m_callback = callback ;
+
+
+            // Types other than UI, UIParticle and Particle get a null parent.
+            if (type == AnimationType.UI || type == AnimationType.UIParticle)
+            { 
+                parent = AppConfig.UIRoot; 
+            }
+            else if (type == AnimationType.Particle)
+            {
+                parent = AppConfig.EffectRoot; 
+            }
+
+            animation = GetAnimation(name, parent);
+
+            Task task = new Task(RunAnimationTask(delTime, animation), true);
+            return animation;
+        }
+
+        
+
+        /// <summary>
+        /// 根据name 从对象池中获取对应的动画
+        /// </summary>
+        /// <param name="name"></param>
+        /// <param name="parent"></param>
+        /// <returns></returns>
+        GameObject GetAnimation(string name, Transform parent)
+        {
+            GameObject ani = null;
+            ani = ObjectPoolManager.Instance.LoadObjectByName(name, parent, true);
+            return ani;
+        }
+
+         
+        IEnumerator RunAnimationTask(float delTime, GameObject animation)
+        {
+            yield return new WaitForSeconds(delTime);
+            ObjectPoolManager.Instance.PoolDestroy(animation, false);
+            animation = null;
+            if (m_callback != null)
+            {
+                m_callback();
+            }
+        }
+
+        public static AnimationManager Instance
+        {
+            get
+            {
+                if (_instance == null)
+                {
+                    _instance = new AnimationManager();
+                }
+                return _instance;
+            }
+        }
+    }
+}

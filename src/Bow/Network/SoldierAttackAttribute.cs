@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using LuaInterface;
+using Bow.Scene.Battle;
+using Bow.Solider;
+using Bow.Scene;
+using System.Collections;
+using UnityEngine;
+using Bow.Data;
+using Bow.UI.Battle;
+using Bow.UI;
+using PublicData.SocketData;
+using Bow.Audio;
+using PublicData.SocketData.StoC;
+
+namespace Bow.Network
+{
+    public class SoldierAttackAttribute : PackageTypeAttribute
+    {
+        public SoldierAttackAttribute()
+        {
+
+        }
+
+        /// <summary>
+        /// Coroutine that delays an attack by 0.2 seconds.
+        /// </summary>
+        private IEnumerator SwitchAttackTask(SoldierContext soldier)
+        {
+            yield return new WaitForSeconds(0.2f);
+            soldier.Attack();
+        }
+
+        /// <summary>
+        /// Starts a soldier's attack on its targets, after stopping any attack still running.
+        /// </summary>
+        public override void HandleFightPkgFromLua(int secondCode,LuaTable luaTable)
+        {
+            SoldierBeginAttackSCData attackData = new SoldierBeginAttackSCData();
+
+            attackData.LivingID = Convert.ToInt32(luaTable["LivingID"]);
+            attackData.Place = Convert.ToDouble(luaTable["Place"]);
+            attackData.HitIdList = new List<SoldierBeAttackSCData>();
+
+            object[] hitIdTable = (luaTable["HitIdList"] as LuaTable).ToArray();
+            for (int i = 0; i < hitIdTable.Length; i++)
+            {
+                SoldierBeAttackSCData hitData = new SoldierBeAttackSCData();
+                LuaTable hitIDTable = hitIdTable[i] as LuaTable;
+                hitData.LivingID = Convert.ToInt32(hitIDTable["LivingID"]);
+                hitData.Place = Convert.ToDouble(hitIDTable["Place"]);
+                attackData.HitIdList.Add(hitData);
+            }
+
+            SoldierContext soldier = ScenesManager.Instance.ScenesData.GetSoldierContextByLivingId(attackData.LivingID);
+            if (soldier != null)
+            {
+                soldier.SoldierAttackState.StopAttack();
+                // Archers attack from range, so only non-archers are moved to the server's attack
+                // place.
+                if (soldier.Info.SoldierType != (int)SoldierType.Archer)
+                {
+                    soldier.SetSoldierToTargetPos((float)attackData.Place);
+                }
+
+                for (int i = 0; i < attackData.HitIdList.Count; i++)
+                {
+                    SoldierContext eSoldier = ScenesManager.Instance.ScenesData.
+                        GetSoldierContextByLivingId(attackData.HitIdList[i].LivingID);
+                    if (eSoldier != null)
+                    {
+                        // The list is cleared on each hit that is found, so only the last target
+                        // that exists ends up as the enemy.
+                        soldier.EnemyList.Clear();
+                        soldier.EnemyList.Add(eSoldier);
+                    }
+                    else
+                    {
+                        Debug.Log("战斗中没有被攻击的这个兵！");
+                    }
+                }
+
+                // Attack still runs when none of the targets were found, with whatever the enemy
+                // list then holds.
+                soldier.Attack();
+            }
+            else
+            {
+                Debug.Log("战斗中没有这个兵！");
+            }
+        }
+    }
+}

@@ -1,0 +1,51 @@
+using Bow.Util;
+using UnityEngine;
+
+/// <summary>
+/// Sets the battle camera size once, from the screen shape relative to 1.6:1, and copies it to the
+/// effect camera.
+/// </summary>
+public class SetBattleCameraSize : MonoBehaviour
+{
+	private void Start()
+	{
+		this.m_camera = base.transform.GetComponent<Camera>();
+		this.SetCameraSize(this.m_camera);
+	}
+
+	private void Update()
+	{
+	}
+
+	private void SetCameraSize(Camera ca)
+	{
+		float num = 0f;
+		float num2 = 1.6f;
+		float num3 = (float)Screen.width / (float)Screen.height;
+		ca.orthographicSize = 4f;
+		// These listed resolutions keep size 4 unscaled.
+		if ((Screen.width == 2048 && Screen.height == 1536) || (Screen.width == 960 && Screen.height == 640) || (Screen.width == 1024 && Screen.height == 768) || (Screen.width == 2732 && Screen.height == 2048))
+		{
+			num = 1f;
+			ca.orthographicSize /= num;
+			AppConfig.EffectCamera.GetComponent<Camera>().orthographicSize = ca.orthographicSize;
+			return;
+		}
+		if (num3 < num2)
+		{
+			// Either way the size is divided by the ratio to 1.6. Example: aspect 2.0 gives 4 /
+			// 1.25 = 3.2.
+			num = num2 / num3;
+			ca.orthographicSize /= num;
+			AppConfig.EffectCamera.GetComponent<Camera>().orthographicSize = ca.orthographicSize;
+		}
+		else
+		{
+			num = num3 / num2;
+			ca.orthographicSize /= num;
+			AppConfig.EffectCamera.GetComponent<Camera>().orthographicSize = ca.orthographicSize;
+		}
+	}
+
+	private Camera m_camera;
+}
