@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using Bow.Data;
 using Bow.LuaToCS;
 using Bow.Scene;
-using Debugger = PublicTools.Debugger;
 
 namespace Bow.Network
 {

@@ -1,4 +1,3 @@
-using Debugger;
 using LuaInterface;
 using PublicData.Player;
 using System;
@@ -14,7 +13,6 @@ using Bow.Scene.Battle;
 using PublicData.SocketData;
 using UISystem;
 using Bow.Skill;
-using Bow.PublicData;
 using PublicData.SocketData.StoC.Fight;
 using Bow.Network;
 

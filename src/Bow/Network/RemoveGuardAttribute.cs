@@ -1,7 +1,5 @@
 using System;
-using Bow.PublicData;
 using Bow.Common;
-using Debugger;
 using PublicData.SocketData;
 using Bow.Scene.Battle;
 using Bow.Data;

@@ -4,7 +4,6 @@ using PublicLibrary.EnumList;
 using ServerLibrary;
 using System;
 using System.Collections.Generic;
-using Debugger = PublicTools.Debugger;
 
 namespace Bow.Network
 {

@@ -2,7 +2,6 @@ using System;
 using Bow.Scene.Battle;
 using Bow.Solider;
 using Bow.Scene;
-using Debugger;
 using LuaInterface;
 using PublicData.SocketData.StoC;
 using UnityEngine;

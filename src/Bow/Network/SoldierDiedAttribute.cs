@@ -6,7 +6,6 @@ using Bow.Data;
 using Bow.Scene;
 using Bow.UI.Skill;
 using Bow.UI;
-using Debugger;
 using LuaInterface;
 using PublicData.SocketData;
 using PublicData.Player;

@@ -1,5 +1,4 @@
 using System;
-using Debugger;
 using PublicData.Player;
 using Bow.Skill;
 using Bow.UI.Battle;

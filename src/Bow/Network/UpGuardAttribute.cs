@@ -1,5 +1,4 @@
 using System;
-using Debugger;
 using Bow.UI;
 using PublicData.SocketData;
 using Bow.Scene;

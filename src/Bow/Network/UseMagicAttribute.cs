@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Bow.Scene.Battle;
-using Debugger;
 using Bow.Data;
 using PublicData.SocketData;
 using Bow.Solider;

@@ -9,17 +9,13 @@ using Bow.Scene.Main.Island;
 using Bow.UI;
 using Bow.UI.Battle;
 using Bow.UI.EventId;
-using Bow.UI.Main;
-using Bow.UI.Main.SoldierMessage;
 using Bow.Util;
 using LuaFramework;
 using ProtoBuf;
 using PublicData.Player;
 using UnityEngine;
 using Protocol = PublicData.Protocol;
-using Vectrosity;
 using Bow.Scripts.Data;
-using Debugger;
 
 namespace Bow.Solider
 {

@@ -5,7 +5,6 @@ using Bow.Network;
 using Bow.Scene;
 using Bow.UI.Interface;
 using Bow.Util;
-using Debugger;
 using LuaFramework;
 using System;
 using UnityEngine;

@@ -6,7 +6,6 @@ using Bow.Scene;
 using LuaFramework;
 using Bow.Data;
 using Bow.Event;
-using Bow.PublicData.SocketData.CtoS.Game;
 
 namespace Bow.UI
 {

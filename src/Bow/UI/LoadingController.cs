@@ -1,7 +1,6 @@
 using UnityEngine;
 using Bow.UI.Interface;
 using Bow.UI.MessageBox;
-using Bow.PublicData.SocketData.CtoS.Game;
 using Bow.Util;
 using Bow.Scene;
 using BowLanguage;
