@@ -1,0 +1,64 @@
+// Stand-in for Unity's UnityEngine.Renderer, ParticleSystem, Animator and Animation (engine stand-in; not the real engine; nothing is drawn), written for this project's callers.
+namespace UnityEngine
+{
+    /// <summary>Draw settings only; nothing is drawn.</summary>
+    public class Renderer : Component
+    {
+        public int sortingOrder { get; set; }
+    }
+
+    /// <summary>A particle effect that plays for its duration, not looping (no particles are simulated).</summary>
+    public class ParticleSystem : Component
+    {
+        float m_Elapsed;
+        bool m_Playing;
+
+        /// <summary>Play time in seconds (set from the prefab).</summary>
+        public float duration = 1f;
+
+        /// <summary>Starts playing whenever the object becomes active (Unity's default).</summary>
+        public bool playOnAwake = true;
+
+        public bool isPlaying => m_Playing;
+
+        void OnEnable() { if (playOnAwake) Begin(); }
+
+        public void Play() => Play(true);
+
+        /// <summary>Starts playing from the beginning (children too when withChildren).</summary>
+        public void Play(bool withChildren)
+        {
+            if (withChildren) { foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>(true)) p.Begin(); }
+            else Begin();
+        }
+
+        void Begin() { m_Elapsed = 0; m_Playing = true; }
+
+        public void Stop() => Stop(true);
+
+        public void Stop(bool withChildren)
+        {
+            if (withChildren) { foreach (ParticleSystem p in GetComponentsInChildren<ParticleSystem>(true)) p.m_Playing = false; }
+            else m_Playing = false;
+        }
+
+        void Update()
+        {
+            if (!m_Playing) return;
+            m_Elapsed += Time.deltaTime;
+            if (m_Elapsed >= duration) m_Playing = false;
+        }
+    }
+
+    /// <summary>State machine player; Play records the state name.</summary>
+    public class Animator : Behaviour
+    {
+        /// <summary>Name of the state last played.</summary>
+        public string CurrentState { get; private set; }
+
+        public void Play(string stateName) => CurrentState = stateName;
+    }
+
+    /// <summary>Legacy animation component; only its enabled state is used.</summary>
+    public class Animation : Behaviour { }
+}
