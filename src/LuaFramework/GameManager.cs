@@ -10,7 +10,7 @@ using Bow.UI;
 
 namespace LuaFramework
 {
-    public class GameManager : Manager
+    public partial class GameManager : Manager
     {
         private List<string> downloadFiles = new List<string>();
         private List<string> urlFileList = new List<string>();
@@ -30,7 +30,7 @@ namespace LuaFramework
             Init();
         }
 
-        void Init()
+        public void Init()
         {
             UnityEngine.Object.DontDestroyOnLoad(gameObject);
             DataManager.Instance.Init();

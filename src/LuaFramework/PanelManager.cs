@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using LuaInterface;
 using Bow.Util;
-using UnityEngine.UI;
 
 namespace LuaFramework
 {
