@@ -3,7 +3,6 @@ using System.Collections;
 using Bow.Solider;
 using LuaFramework;
 using Bow.UI;
-using Bow.Scene.Battle;
 using Bow.Scene;
 using System.Collections.Generic;
 using Bow.Data;

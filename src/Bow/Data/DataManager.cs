@@ -1,6 +1,4 @@
-using Bow.ConfigData;
 using Bow.Data.Table;
-using Bow.Data.User;
 using Bow.Scripts.Data;
 using System;
 using System.Collections.Generic;

@@ -12,7 +12,6 @@ using PublicData.SocketData;
 using UnityEngine;
 
 using System;
-using ClientLibrary;
 using PublicData.SocketData.StoC;
 using PublicLibrary.EnumList;
 

@@ -1,7 +1,6 @@
 using Bow.Data;
 using Bow.Scene;
 using Bow.UI;
-using ClientLibrary;
 using LuaFramework;
 using LuaInterface;
 using PublicData.Player;

@@ -1,3 +1,5 @@
+using LuaFramework;
+using PublicData;
 using System;
 using System.Collections.Generic;
 using Bow.Data;

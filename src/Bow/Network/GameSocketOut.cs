@@ -1,4 +1,3 @@
-using ClientLibrary;
 using LuaFramework;
 using LuaInterface;
 using PublicData.SocketData.CtoS;

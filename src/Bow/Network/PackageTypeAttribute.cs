@@ -1,5 +1,4 @@
 using System;
-using ClientLibrary;
 using LuaInterface;
 using PublicData.Player;
 using PublicData.SocketData;

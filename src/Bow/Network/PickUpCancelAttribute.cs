@@ -1,6 +1,5 @@
 using Bow.Scene;
 using Bow.UI;
-using ClientLibrary;
 using PublicData.Player;
 using PublicData.SocketData;
 using UnityEngine;

@@ -1,7 +1,5 @@
 using System;
-using Bow.Common;
 using PublicData.SocketData;
-using Bow.Scene.Battle;
 using Bow.Data;
 using Bow.Network;
 using Bow.UI;

@@ -1,13 +1,12 @@
+using PublicData.Player;
 using System;
 using System.Collections.Generic;
 using LuaInterface;
-using Bow.Scene.Battle;
 using Bow.Solider;
 using Bow.Scene;
 using System.Collections;
 using UnityEngine;
 using Bow.Data;
-using Bow.UI.Battle;
 using Bow.UI;
 using PublicData.SocketData;
 using Bow.Audio;

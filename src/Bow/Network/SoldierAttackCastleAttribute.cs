@@ -1,5 +1,4 @@
 using System;
-using Bow.Scene.Battle;
 using Bow.Solider;
 using Bow.Scene;
 using LuaInterface;

@@ -4,13 +4,11 @@ using PublicData.SocketData.StoC.Fight;
 using PublicData.SocketData.StoC;
 using Bow.Data;
 using Bow.Scene;
-using Bow.UI.Skill;
 using Bow.UI;
 using LuaInterface;
 using PublicData.SocketData;
 using PublicData.Player;
 using Bow.Solider;
-using Bow.Scene.Battle;
 using PublicData.SocketData.CtoS;
 
 namespace Bow.Network

@@ -1,12 +1,10 @@
 using System;
 using PublicData.Player;
 using Bow.Skill;
-using Bow.UI.Battle;
 using Bow.UI;
 using Bow.Network;
 using Bow.Data;
 using Bow.Audio;
-using Bow.Scene.Battle;
 using PublicData.SocketData;
 using Bow.Scene;
 using PublicData.SocketData.StoC;

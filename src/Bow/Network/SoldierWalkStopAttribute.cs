@@ -1,3 +1,4 @@
+using PublicData.Player;
 using System;
 using Bow.Solider;
 using Bow.Scene;

@@ -1,7 +1,5 @@
 using System;
-using Bow.Scene.Battle;
 using Bow.Skill;
-using Bow.UI.Battle;
 using Bow.UI;
 using Bow.Scene;
 using Bow.Data;

@@ -2,7 +2,6 @@ using System;
 using Bow.UI;
 using PublicData.SocketData;
 using Bow.Scene;
-using Bow.Scene.Battle;
 using Bow.Audio;
 using Bow.Data;
 using LuaInterface;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Bow.Scene.Battle;
 using Bow.Data;
 using PublicData.SocketData;
 using Bow.Solider;

@@ -1,3 +1,4 @@
+using PublicData;
 using UnityEngine;
 using System;
 using System.Collections.Generic;
@@ -6,7 +7,6 @@ using Bow.Network;
 using Bow.Data;
 using Bow.Util;
 using Bow.UI;
-using PublicData.Const;
 using Bow.Solider;
 using Bow.Event;
 using Bow.Animations;

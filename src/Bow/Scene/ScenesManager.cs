@@ -1,3 +1,4 @@
+using PublicData;
 using System.Collections;
 using Bow.Audio;
 using Bow.Data;

@@ -30,7 +30,7 @@ namespace Bow.Soldier
             {
                 // Only the player's own guards can be removed, and never while the new-player flag
                 // is set.
-                if (!Data.ConfigManager.Instance.IsNewPlayer && m_soldierContext.Camp == PublicData.Player.CampType.Self)
+                if (!Data.ConfigManager.Instance.IsNewPlayer && m_soldierContext.Camp == Data.BattleCamp.Self)
                 {
                     // Tapping the guard itself toggles the remove button.
                     if (hit.collider.gameObject.tag == "Player")

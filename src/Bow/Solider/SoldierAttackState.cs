@@ -1,10 +1,10 @@
 using System.Collections;
 using Bow.Data;
 using Bow.Scene;
-using Bow.Scene.Battle;
 using Bow.Scripts.Data;
 using Bow.Soldier;
 using Bow.Util;
+using Bow.Audio;
 using LuaFramework;
 using Spine;
 using UnityEngine;

@@ -3,18 +3,12 @@ using System.Collections.Generic;
 using Bow.Animations;
 using Bow.Data;
 using Bow.Scene;
-using Bow.Scene.Battle;
-using Bow.Scene.Loading;
-using Bow.Scene.Main.Island;
 using Bow.UI;
-using Bow.UI.Battle;
-using Bow.UI.EventId;
 using Bow.Util;
 using LuaFramework;
 using ProtoBuf;
 using PublicData.Player;
 using UnityEngine;
-using Protocol = PublicData.Protocol;
 using Bow.Scripts.Data;
 
 namespace Bow.Solider

@@ -1,9 +1,6 @@
 using Bow.Animations;
 using Bow.Data;
-using Bow.Scene.Battle;
 using Bow.UI;
-using Bow.UI.Battle;
-using Bow.UI.EventId;
 using Bow.Util;
 using LuaFramework;
 using Spine;

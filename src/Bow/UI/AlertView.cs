@@ -1,3 +1,4 @@
+using ServerLibrary;
 using Bow.Data;
 using Bow.Event;
 using Bow.LuaToCS;

@@ -8,7 +8,6 @@ using Bow.UI.Interface;
 using Bow.Util;
 using LuaFramework;
 using PublicData.SocketData.CtoS.Game;
-using Rule;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -120,7 +119,7 @@ namespace Bow.UI
         {
             List<PublicData.Player.FightSoldierInfo> fightSoldierList = ScenesManager.Instance.ScenesData.GetSoldierInfoListByCamp(BattleCamp.Self);
             // Buttons are created in the sorted order, which sets their order on screen.
-            ScenesManager.Instance.ScenesData.SortSoldierInfoList(fightSoldierList);
+            ScenesManager.Instance.ScenesData.SortSoldierInfoList(fightSoldierList, true);
             PublicData.Player.SoldierType currentSoldierType= PublicData.Player.SoldierType.LAND_SOLDIER;
             for (int i = 0; i < fightSoldierList.Count; i++)
             {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Bow.UI.Interface;
-using Rule;
 using Bow.Data;
 
 namespace Bow.UI

@@ -10,10 +10,6 @@ using Bow.Scene;
 using Bow.LuaToCS;
 using Bow.Audio;
 using Bow.Event;
-using Bow.Effects;
-using Bow.Bullet;
-using Bow.Hero;
-using Bow.Manager;
 using Bow.Data.Table;
 using Bow.Animations;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Bow.UI.Interface;
 using Bow.Util;
-using Bow.Timer;
 using Bow.Scene;
 using LuaFramework;
 using Bow.Data;

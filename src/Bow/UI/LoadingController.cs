@@ -1,10 +1,7 @@
 using UnityEngine;
 using Bow.UI.Interface;
-using Bow.UI.MessageBox;
 using Bow.Util;
 using Bow.Scene;
-using BowLanguage;
-using Bow.Timer;
 using Bow;
 
 namespace Bow.UI

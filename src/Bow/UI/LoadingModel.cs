@@ -9,7 +9,8 @@ namespace Bow.UI
     public enum LoadState
     {
         Check_Res,
-        Update
+        Update,
+        Unzip
     }
     public class LoadingModel : UIModel
     {

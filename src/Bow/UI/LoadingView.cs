@@ -2,16 +2,12 @@ using UnityEngine;
 using System;
 using Bow.Data;
 using Bow.Data.Table;
-using Bow.Timer;
 using System.Collections.Generic;
 using LuaFramework;
 using Bow.LuaToCS;
 using Bow.UI.Interface;
 using Bow.Util;
-using Bow.UI.MessageBox;
-using BowLanguage;
 using Bow;
-using Bow.Platform;
 
 namespace Bow.UI
 {

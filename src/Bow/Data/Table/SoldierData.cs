@@ -1,3 +1,4 @@
+using PublicData.Player;
 using System.Collections.Generic;
 using ProtoBuf;
 

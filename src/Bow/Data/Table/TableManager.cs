@@ -1,4 +1,3 @@
-using Bow.Helper;
 using PublicLibrary.Helper;
 using UnityEngine;
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using Bow.Util;
 
 namespace Bow.UI.Interface
 {

@@ -3,7 +3,6 @@ using Bow.UI.Interface;
 using Bow.UI.Pickup;
 using Bow.Data.Table;
 using Bow.Data;
-using Bow.Timer;
 
 namespace Bow.UI.Pickup
 {
