@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using Bow.Data;
-using Bow.Scene;
-using Bow.UI;
 using LuaFramework;
 using PublicData.SocketData;
 using ServerLibrary;
@@ -143,7 +141,6 @@ namespace Bow.Network
                 if (type == ClientType.Fight)
                 {
                     m_received.AddAbstractList(client, typeof(FightPackageTypeEnum), type);
-                    client.Disconnected = OnFightDisconnected;
                 }
                 else
                 {
@@ -166,25 +163,6 @@ namespace Bow.Network
                 default:
                     return 9500;
             }
-        }
-
-        /// <summary>
-        /// The fight server dropped the connection: during a battle the fight is marked for
-        /// reconnecting and the reconnect alert is shown.
-        /// </summary>
-        private void OnFightDisconnected(BaseClient client)
-        {
-            Loom.QueueOnMainThread(() =>
-            {
-                if (ScenesManager.Instance.CurrentScenes == ScenesType.MainScene || !GUIManager.Instance.BattleUI.uiModel.FightFlag)
-                {
-                    return;
-                }
-                ConfigManager.Instance.ReconnectFlag = true;
-                GUIManager.Instance.AlertView.SetData("DISCONNECTED", "The connection to the battle was lost",
-                    DataManager.Instance.GetLanguageByKey("Bow03"), AlertType.ReconnectFight);
-                GUIManager.Instance.AlertView.Show();
-            });
         }
     }
 }
