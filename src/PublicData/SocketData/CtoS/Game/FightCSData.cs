@@ -3,6 +3,23 @@ using System.Collections.Generic;
 namespace PublicData.SocketData.CtoS.Game
 {
     /// <summary>
+    /// A request whose only field is an id (troops, skill or living id, as the request says).
+    /// </summary>
+    public abstract class IdCSData
+    {
+        /// <summary>The id the request is about.</summary>
+        public int ID;
+
+        /// <summary>
+        /// The fields by name, for the Lua codec.
+        /// </summary>
+        public Dictionary<string, object> GetLuaParams()
+        {
+            return new Dictionary<string, object> { { "ID", ID } };
+        }
+    }
+
+    /// <summary>
     /// Reconnect request, sub-code 16.
     /// </summary>
     public class ReconnectFightCSData
@@ -22,52 +39,22 @@ namespace PublicData.SocketData.CtoS.Game
     /// <summary>
     /// Buy a soldier with gold, sub-code 15.
     /// </summary>
-    public class CostGoldSoldierCSData
+    public class CostGoldSoldierCSData : IdCSData
     {
-        /// <summary>Troops id.</summary>
-        public int ID;
-
-        /// <summary>
-        /// The fields by name, for the Lua codec.
-        /// </summary>
-        public Dictionary<string, object> GetLuaParams()
-        {
-            return new Dictionary<string, object> { { "ID", ID } };
-        }
     }
 
     /// <summary>
     /// Create a soldier, sub-code 1.
     /// </summary>
-    public class CreateSoldierCSData
+    public class CreateSoldierCSData : IdCSData
     {
-        /// <summary>Troops id.</summary>
-        public int ID;
-
-        /// <summary>
-        /// The fields by name, for the Lua codec.
-        /// </summary>
-        public Dictionary<string, object> GetLuaParams()
-        {
-            return new Dictionary<string, object> { { "ID", ID } };
-        }
     }
 
     /// <summary>
     /// Cast a skill, sub-code 6.
     /// </summary>
-    public class UseMagicCSData
+    public class UseMagicCSData : IdCSData
     {
-        /// <summary>Skill id.</summary>
-        public int ID;
-
-        /// <summary>
-        /// The fields by name, for the Lua codec.
-        /// </summary>
-        public Dictionary<string, object> GetLuaParams()
-        {
-            return new Dictionary<string, object> { { "ID", ID } };
-        }
     }
 
     /// <summary>
@@ -92,34 +79,14 @@ namespace PublicData.SocketData.CtoS.Game
     /// <summary>
     /// Upgrade a guard, sub-code 5.
     /// </summary>
-    public class UpGuardCSData
+    public class UpGuardCSData : IdCSData
     {
-        /// <summary>Living id of the guard.</summary>
-        public int ID;
-
-        /// <summary>
-        /// The fields by name, for the Lua codec.
-        /// </summary>
-        public Dictionary<string, object> GetLuaParams()
-        {
-            return new Dictionary<string, object> { { "ID", ID } };
-        }
     }
 
     /// <summary>
     /// Remove a guard, sub-code 4.
     /// </summary>
-    public class DelGuardCSData
+    public class DelGuardCSData : IdCSData
     {
-        /// <summary>Living id of the guard.</summary>
-        public int ID;
-
-        /// <summary>
-        /// The fields by name, for the Lua codec.
-        /// </summary>
-        public Dictionary<string, object> GetLuaParams()
-        {
-            return new Dictionary<string, object> { { "ID", ID } };
-        }
     }
 }
