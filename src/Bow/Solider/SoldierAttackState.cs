@@ -61,8 +61,9 @@ namespace Bow.Solider
         private void CreateOtherAttack()
         {
             m_context.SoldierAnimation.PlayAnimation("attack", false);
-            // Each pass adds another Complete handler, and every handler starts a new attack when
-            // the animation ends.
+            // The handler is taken off before it is added, so one attack follows each pass;
+            // StopAttack takes it off, so other animations start no attack.
+            m_context.SoldierAnimation.state.Complete -= AttackComplete;
             m_context.SoldierAnimation.state.Complete += AttackComplete;
             m_attackTask = new Task(PlayAttackEffectTask());
         }
@@ -117,6 +118,7 @@ namespace Bow.Solider
             }
           
             m_context.SoldierAnimation.PlayAnimation("attack", false);
+            m_context.SoldierAnimation.state.Complete -= AttackComplete;
             m_context.SoldierAnimation.state.Complete += AttackComplete;
             m_attackTask = new Task(PlayAttackEffectTask());
         }
@@ -325,6 +327,10 @@ namespace Bow.Solider
         /// </summary>
         internal void StopAttack()
         {
+            if (m_context != null)
+            {
+                m_context.SoldierAnimation.state.Complete -= AttackComplete;
+            }
             if (m_bulletTask != null)
             {
                 m_bulletTask.Stop();

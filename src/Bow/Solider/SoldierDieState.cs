@@ -111,12 +111,15 @@ namespace Bow.Solider
         }
 
         /// <summary>
-        /// Both the ghost and the body raise Complete, and removal waits until both have finished.
+        /// Both the ghost and the body raise Complete, and removal waits until both have finished;
+        /// then both handlers come off, so a pooled soldier's next life is not removed.
         /// </summary>
         private void PlayAnimationComplete(Spine.AnimationState state, int trackIndex, int loopCount)
         {
             if (m_ghostAnimation.state.AnimationOver && m_context.SoldierAnimation.state.AnimationOver)
             {
+                m_ghostAnimation.state.Complete -= PlayAnimationComplete;
+                m_context.SoldierAnimation.state.Complete -= PlayAnimationComplete;
                 m_context.RemoveSoldier();
             }
         }

@@ -43,7 +43,7 @@ namespace Spine
 
         /// <summary>
         /// Raised when the animation reaches its end: once for a non-looping animation, at each
-        /// loop end for a looping one. Playing another animation drops the handlers.
+        /// loop end for a looping one. Handlers stay until they are removed.
         /// </summary>
         public event CompleteDelegate Complete;
 
@@ -54,12 +54,10 @@ namespace Spine
         public bool AnimationOver { get; private set; }
 
         /// <summary>
-        /// Starts animation from its beginning, replacing what was playing and dropping the
-        /// <see cref="Complete"/> handlers added for it.
+        /// Starts animation from its beginning, replacing what was playing.
         /// </summary>
         internal void Play(Animation animation, bool loop)
         {
-            Complete = null;
             m_current = animation;
             m_loop = loop;
             m_time = 0f;

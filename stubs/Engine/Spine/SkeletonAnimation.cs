@@ -24,6 +24,8 @@ public class SkeletonAnimation : MonoBehaviour
     /// </summary>
     public Spine.AnimationState state = new Spine.AnimationState();
 
+    private string m_shown;
+
     /// <summary>
     /// Gives the skeleton the renderer its callers reach through <c>renderer</c>, as Spine
     /// requires one.
@@ -50,9 +52,8 @@ public class SkeletonAnimation : MonoBehaviour
     }
 
     /// <summary>
-    /// Plays the named animation from its beginning, looping or once. The state's Complete
-    /// handlers added before are dropped, so a handler hears only of the animation played before
-    /// it was added.
+    /// Plays the named animation from its beginning, looping or once. As nothing is drawn, a
+    /// change of animation is written to the log.
     /// </summary>
     public void PlayAnimation(string name, bool loop = true)
     {
@@ -60,6 +61,11 @@ public class SkeletonAnimation : MonoBehaviour
         if (animation == null)
         {
             throw new ArgumentException("Animation not found: " + name + " on " + gameObject.name);
+        }
+        if (name != m_shown)
+        {
+            Debug.Log(gameObject.name + ": " + name);
+            m_shown = name;
         }
         state.Play(animation, loop);
     }
