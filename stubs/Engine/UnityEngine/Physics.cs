@@ -111,6 +111,15 @@ namespace UnityEngine
             return true;
         }
 
+        /// <summary>Live colliders whose box overlaps the box min..max in x/y (particle collisions).</summary>
+        internal static List<Collider> Overlapping(Vector3 min, Vector3 max)
+        {
+            List<Collider> list = new List<Collider>();
+            foreach (Collider c in LiveColliders())
+                if (c.GetBounds(out Vector3 a, out Vector3 b) && a.x <= max.x && min.x <= b.x && a.y <= max.y && min.y <= b.y) list.Add(c);
+            return list;
+        }
+
         static List<Collider> LiveColliders()
         {
             List<Collider> list = new List<Collider>();

@@ -19,6 +19,14 @@ namespace UnityEngine
         /// <summary>Starts playing whenever the object becomes active (Unity's default).</summary>
         public bool playOnAwake = true;
 
+        /// <summary>Collision module: while playing, a collider met by the particles' box sends OnParticleCollision(its GameObject) to this object's scripts, once a play (set from the prefab).</summary>
+        public bool sendCollisionMessages;
+
+        /// <summary>World size of the box the particles fill around the object (set from the prefab).</summary>
+        public Vector3 collisionSize = Vector3.one;
+
+        readonly System.Collections.Generic.HashSet<Collider> m_Hit = new System.Collections.Generic.HashSet<Collider>();
+
         public bool isPlaying => m_Playing;
 
         void OnEnable() { if (playOnAwake) Begin(); }
@@ -32,7 +40,7 @@ namespace UnityEngine
             else Begin();
         }
 
-        void Begin() { m_Elapsed = 0; m_Playing = true; }
+        void Begin() { m_Elapsed = 0; m_Playing = true; m_Hit.Clear(); }
 
         public void Stop() => Stop(true);
 
@@ -45,6 +53,12 @@ namespace UnityEngine
         void Update()
         {
             if (!m_Playing) return;
+            if (sendCollisionMessages)
+            {
+                Vector3 p = transform.position, half = collisionSize * 0.5f;
+                foreach (Collider c in Physics.Overlapping(p - half, p + half))
+                    if (!c.transform.IsChildOf(transform) && m_Hit.Add(c)) EngineHost.Send(gameObject, "OnParticleCollision", c.gameObject);
+            }
             m_Elapsed += Time.deltaTime;
             if (m_Elapsed >= duration) m_Playing = false;
         }
