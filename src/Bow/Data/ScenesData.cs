@@ -490,7 +490,7 @@ namespace Bow.Data
                 }
             }
             info.SkillList = new List<SkillInfo>();
-            info.SkillList.Add(SetSkillInfoTest(0, "Battle_SkillFire", "Fire"));
+            info.SkillList.Add(SetSkillInfoTest(1, "Battle_SkillFire", "Fire"));
             m_fightData.FightList.Add(info);
         }
 
@@ -509,6 +509,7 @@ namespace Bow.Data
         {
             SkillInfo info = new SkillInfo();
             info.ID = id;
+            info.CostPower = DataManager.Instance.GetSkillDic()[id].CostPower;
             info.IconName = iconName;
             info.AnimationName = animationName;
             info.HeadSkillEffectName = "Effect/HeadSkillFireEffect";

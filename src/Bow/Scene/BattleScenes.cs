@@ -186,8 +186,8 @@ namespace Bow.Scene
             {
                 StartUseMagicSCData start = new StartUseMagicSCData();
                 start.SkillID = skillId;
-                // Locally the tutorial player always casts as team 2.
-                start.Team = 2;
+                // Locally the tutorial player casts as its own team 1, as its soldiers spawn.
+                start.Team = 1;
                 StartPlaySkillEffect(start);
 
                 List<SoldierContext> list = ScenesManager.Instance.ScenesData.GetSoldierContextByCamp(-1, BattleCamp.Enemy);
@@ -195,7 +195,7 @@ namespace Bow.Scene
                 {
                     UseMagicSCData data = new UseMagicSCData();
                     data.SkillID = skillId;
-                    data.Team = 2;
+                    data.Team = 1;
                     data.Place = list[i].transform.position.x;
                     // Guards and dragons get a ball with no target, so they take no damage; the
                     // ball lands at a position worked out from Place.

@@ -404,6 +404,7 @@ namespace Bow.UI
                 if (ConfigManager.Instance.IsNewPlayer)
                 {
                     soldierInfo = model.SoldierCreateList[0];
+                    soldierInfo.LivingId = ++model.CreatSoldierCount;
                     BattleScenes.Instance.AddSoldier(1, soldierInfo, -1);
                     //如果是新手才立即生成兵
                     LoadNextSoldier();
