@@ -47,9 +47,10 @@ namespace Bow.Scene {
         }
 
         /// <summary>
-        /// Needs Init to have run first, since m_cloud is only set there.
+        /// Needs Init to have run first; a cloud that went with an unloaded scene is loaded again.
         /// </summary>
         internal void PlayCloud(CloudTag tag) {
+            AddSwitchAnimator();
             m_cloud.gameObject.SetActive(true);
             m_cloud.Play(tag);
         }

@@ -61,10 +61,10 @@ namespace Bow.Soldier
             for (int i = 0; i < cout; i++)
             {
                 buffNumPos = (cout + 1) * 0.5f;
-                // Icons before the midpoint go left and the rest go right; with 3 icons the
-                // half-width is 1, giving -1, -1, 1.
-                dis = i + 1 - buffNumPos > 0 ? 1 : -1;
-                m_buffList[i].transform.localPosition = new Vector3(dis * (cout - 1) * GridWidth * 0.5f, 0, 0);
+                // Icons are spread one GridWidth apart around the middle; with 3 icons this
+                // gives -1, 0, 1.
+                dis = i + 1 - buffNumPos;
+                m_buffList[i].transform.localPosition = new Vector3(dis * GridWidth, 0, 0);
             }
         }
 
