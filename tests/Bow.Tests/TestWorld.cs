@@ -19,6 +19,13 @@ namespace Bow.Tests
         {
             EngineHost.Reset();
             vp_GlobalEventInternal.Callbacks.Clear();
+            // Main-thread actions queued by an earlier test's sockets must not run in this one.
+            ((System.Collections.IList)typeof(Loom).GetField("m_actions", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+            EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Assets", "Resources");
+            Bow.Util.AppConfig.UIRoot = null;
+            Bow.Util.AppConfig.EffectRoot = null;
+            Bow.Util.AppConfig.GameCamera = null;
+            Bow.Util.AppConfig.EffectCamera = null;
             foreach (Type type in typeof(Bow.GameStart).Assembly.GetTypes())
             {
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
@@ -38,6 +45,21 @@ namespace Bow.Tests
         }
 
         /// <summary>
+        /// A GameStart (disabled, so the framework start-up does not run) with its NewPlayer flag,
+        /// and a started ConfigManager. Returns ConfigManager.Instance.
+        /// </summary>
+        public static Bow.Data.ConfigManager StartConfig(bool newPlayer)
+        {
+            GameObject go = new GameObject("GameStart");
+            Bow.GameStart start = go.AddComponent<Bow.GameStart>();
+            start.enabled = false;
+            start.NewPlayer = newPlayer;
+            go.AddComponent<Bow.Data.ConfigManager>();
+            EngineHost.Step(0.01f);
+            return Bow.Data.ConfigManager.Instance;
+        }
+
+        /// <summary>
         /// Runs frames of deltaTime until done() holds or seconds of game time pass; returns done().
         /// </summary>
         public static bool RunUntil(Func<bool> done, float seconds = 10f, float deltaTime = 0.05f)
@@ -45,6 +67,31 @@ namespace Bow.Tests
             for (float t = 0; t < seconds && !done(); t += deltaTime)
             {
                 EngineHost.Step(deltaTime);
+            }
+            return done();
+        }
+
+        /// <summary>
+        /// Sends the log (Console.Out) to a new writer from now on and returns the writer, so a
+        /// test can look for lines such as "[Error] " (exceptions in messages are logged there).
+        /// </summary>
+        public static StringWriter CaptureLog()
+        {
+            StringWriter log = new StringWriter();
+            Console.SetOut(TextWriter.Synchronized(log));
+            return log;
+        }
+
+        /// <summary>
+        /// Like RunUntil, but each frame also takes deltaTime of real time, so answers from other
+        /// threads (sockets, a server's timers) arrive while the frames run.
+        /// </summary>
+        public static bool RunUntilReal(Func<bool> done, float seconds = 10f, float deltaTime = 0.05f)
+        {
+            for (float t = 0; t < seconds && !done(); t += deltaTime)
+            {
+                EngineHost.Step(deltaTime);
+                System.Threading.Thread.Sleep((int)(deltaTime * 1000));
             }
             return done();
         }
