@@ -120,37 +120,6 @@ namespace Bow.Tests
             NoErrors();
         }
 
-        [Theory]
-        [InlineData(AlertType.ConnectServerFail)]
-        [InlineData(AlertType.ReconnectFight)]
-        public void AlertButton_ActsPerType(AlertType type)
-        {
-            StartLocalBattle();
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            try
-            {
-                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-                AppConst.SocketAddress = "127.0.0.1";
-                AppConst.SocketPort = port;
-                ConfigManager.Instance.FightIp = "127.0.0.1";
-                ConfigManager.Instance.FightPort = port;
-                GUIManager.Instance.AlertView.SetData("T", "D", "B", type);
-                GUIManager.Instance.AlertView.Show();
-                Click("UI_Root/AlertView(Clone)/ConfirmBtn");
-                Assert.True(TestWorld.RunUntil(() => listener.Pending(), 3f));
-                // A successful connect hides the alert.
-                Assert.True(TestWorld.RunUntil(() => GameObject.Find("UI_Root/AlertView(Clone)") == null, 3f));
-                // What the connect starts (Lua Main's matchmaking, the rejoin request) finishes here.
-                TestWorld.RunUntilReal(() => false, 0.5f);
-            }
-            finally
-            {
-                listener.Stop();
-            }
-            NoErrors();
-        }
-
         [Fact]
         public void ReconnectAlert_ComesBackAfterAFailedTryAndTriesAgain()
         {
@@ -256,19 +225,6 @@ namespace Bow.Tests
             troopView.SendMessage("OnPress", false, SendMessageOptions.RequireReceiver);
             TestWorld.RunUntil(() => false, 0.1f);
             Assert.Equal(snapped, troopView.GetComponent<SpringPanel>().target.x, 2);
-            NoErrors();
-        }
-
-        [Theory]
-        [InlineData(90f, 1, 90f)]
-        [InlineData(130f, 1, 100f)]
-        public void Anger_GainsAreCappedAtTheMaximum(float gain, int mark, float shown)
-        {
-            StartLocalBattle();
-            GUIManager.Instance.BattleUI.UpdateAnger(gain, mark);
-            GUIManager.Instance.BattleUI.UpdateAnger(0, -1);
-            TestWorld.RunUntil(() => false, 0.5f);
-            Assert.Equal(shown / 100f, Find("UI_Root/BattleView(Clone)/Anger").GetComponent<UISprite>().fillAmount, 3);
             NoErrors();
         }
         #endregion

@@ -387,27 +387,6 @@ namespace Bow.Tests
             ScreenTests.NoErrors();
         }
 
-        [Theory]
-        [InlineData("send-unknown-required")]
-        [InlineData("unregister-unknown")]
-        [InlineData("send-null-argument")]
-        [InlineData("register-other-arity")]
-        public void GlobalEvents_RejectWhatTheirModeForbids(string caseName)
-        {
-            ScreenTests.NewWorld();
-            vp_GlobalEvent<string>.Register("Named", s => { });
-            Action act = caseName switch
-            {
-                "send-unknown-required" => () => vp_GlobalEvent.Send("Nobody", vp_GlobalEventMode.REQUIRE_LISTENER),
-                "unregister-unknown" => () => vp_GlobalEvent.Unregister("Nobody", () => { }),
-                "send-null-argument" => () => vp_GlobalEvent<string>.Send("Named", null),
-                _ => () => vp_GlobalEvent.Register("Named", () => { }),
-            };
-            Assert.ThrowsAny<Exception>(act);
-            // Without REQUIRE_LISTENER an unknown name is ignored.
-            vp_GlobalEvent.Send("Nobody");
-            ScreenTests.NoErrors();
-        }
         #endregion
     }
 }

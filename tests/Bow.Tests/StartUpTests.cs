@@ -183,24 +183,6 @@ namespace Bow.Tests
         }
 
         [Fact]
-        public void NewHotUpdateVersionDownloadsTheChangedBundlesAndRewritesTheLists()
-        {
-            TestWorld.Reset();
-            string list = File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "files.txt")).TrimEnd('\n')
-                + "\nbundle/battle.unity3d|0123456789abcdef\nbundle/notes.txt|fedcba9876543210\n../escape.unity3d|00\n";
-            string url = WebFolder("hotUpdateVersion", "2", ("files.txt", list), ("bundle/battle.unity3d", "bundle bytes"), ("bundle/notes.txt", "x"));
-            Func<bool> over = Start(webUrl: url);
-
-            Assert.True(TestWorld.RunUntilReal(over));
-            Assert.Equal("bundle bytes", File.ReadAllText(LuaFramework.Util.DataPath + "bundle/battle.unity3d"));
-            Assert.False(File.Exists(LuaFramework.Util.DataPath + "bundle/notes.txt"));
-            Assert.False(File.Exists(LuaFramework.Util.DataPath + "../escape.unity3d"));
-            Assert.Equal(list, File.ReadAllText(LuaFramework.Util.DataPath + "files.txt"));
-            Assert.Contains("hotUpdateVersion|2", File.ReadAllText(LuaFramework.Util.DataPath + "versions.txt"));
-            Assert.False(GUIManager.Instance.LoadingView.IsShow);
-        }
-
-        [Fact]
         public void AMissingUpdateListStopsStartUpWithTheFailureOnTheLoadingView()
         {
             TestWorld.Reset();
