@@ -4,10 +4,6 @@ namespace UnityEngine
     /// <summary>A Java object; off Android there is none, so calls do nothing.</summary>
     public class AndroidJavaObject
     {
-        public AndroidJavaObject(string className, params object[] args) { ClassName = className; }
-
-        public string ClassName { get; }
-
         /// <summary>No Java runtime: does nothing.</summary>
         public void Call(string methodName, params object[] args) { }
     }
@@ -15,7 +11,7 @@ namespace UnityEngine
     /// <summary>A Java class; its static fields are not found off Android.</summary>
     public class AndroidJavaClass : AndroidJavaObject
     {
-        public AndroidJavaClass(string className) : base(className) { }
+        public AndroidJavaClass(string className) { }
 
         /// <summary>No Java runtime: always the default (null for objects, e.g. no "currentActivity").</summary>
         public T GetStatic<T>(string fieldName) => default;

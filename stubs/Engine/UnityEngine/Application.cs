@@ -11,7 +11,6 @@ namespace UnityEngine
         public static string persistentDataPath { get; set; } = "";
         /// <summary>Shipped app content folder (set by the host).</summary>
         public static string streamingAssetsPath { get; set; } = "";
-        public static string dataPath { get; set; } = "";
         /// <summary>Always a desktop player, so Android-only branches are skipped.</summary>
         public static RuntimePlatform platform => RuntimePlatform.WindowsPlayer;
         public static int targetFrameRate { get; set; } = -1;

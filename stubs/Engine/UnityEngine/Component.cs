@@ -1,6 +1,4 @@
 // Stand-in for Unity's UnityEngine.Component and Behaviour (engine stand-in; not the real engine), written for this project's callers.
-using System;
-
 namespace UnityEngine
 {
     /// <summary>Something attached to a GameObject.</summary>
@@ -12,7 +10,7 @@ namespace UnityEngine
         public GameObject gameObject => m_GameObject;
         public Transform transform => m_GameObject?.transform;
         public override string name { get => m_GameObject?.name; set { if (m_GameObject != null) m_GameObject.name = value; } }
-        public string tag { get => m_GameObject.tag; set => m_GameObject.tag = value; }
+        public string tag => m_GameObject.tag;
 
         /// <summary>The Camera on this object (old shortcut), or null.</summary>
         public Camera camera => GetComponent<Camera>();
@@ -21,8 +19,6 @@ namespace UnityEngine
         public Renderer renderer => GetComponent<Renderer>();
 
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
-        public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
 
@@ -44,11 +40,7 @@ namespace UnityEngine
                 if (m_Enabled == value) return;
                 m_Enabled = value;
                 if (m_Destroyed || m_GameObject == null || m_GameObject.m_IsAsset || !m_GameObject.activeInHierarchy) return;
-                if (value)
-                {
-                    if (!m_Awoken) EngineHost.AwakeAndEnable(this);
-                    else EngineHost.Call(this, "OnEnable");
-                }
+                if (value) EngineHost.AwakeAndEnable(this);
                 else EngineHost.Call(this, "OnDisable");
             }
         }

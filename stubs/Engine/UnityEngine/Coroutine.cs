@@ -4,21 +4,18 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    /// <summary>Base of the objects a coroutine may yield.</summary>
-    public class YieldInstruction { }
-
     /// <summary>Resumes the coroutine after the given scaled time.</summary>
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float m_Seconds;
         public WaitForSeconds(float seconds) { m_Seconds = seconds; }
     }
 
     /// <summary>Resumes the coroutine at the end of the frame.</summary>
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForEndOfFrame { }
 
     /// <summary>A running coroutine; yielding it waits until it finishes.</summary>
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour m_Owner;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();

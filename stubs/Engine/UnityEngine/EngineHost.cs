@@ -213,7 +213,7 @@ namespace UnityEngine
             if (!active)
             {
                 foreach (Coroutine co in s_Coroutines)
-                    if (co.m_Owner != null && co.m_Owner.m_GameObject == go) co.m_Done = true;
+                    if (co.m_Owner.m_GameObject == go) co.m_Done = true;
             }
             foreach (Component c in go.m_Components.ToArray())
             {
@@ -256,9 +256,7 @@ namespace UnityEngine
             else if (obj is Component c && !(c is Transform))
             {
                 if (c.IsLive && c.m_Awoken) Call(c, "OnDisable");
-                StopCoroutines(c as MonoBehaviour, null);
-                if (c.m_Awoken) Call(c, "OnDestroy");
-                c.m_Destroyed = true;
+                End(c);
                 c.m_GameObject?.m_Components.Remove(c);
             }
             else obj.m_Destroyed = true;
@@ -266,14 +264,18 @@ namespace UnityEngine
 
         static void DestroyTree(GameObject go)
         {
-            foreach (Component c in go.m_Components.ToArray())
-            {
-                StopCoroutines(c as MonoBehaviour, null);
-                if (c.m_Awoken) Call(c, "OnDestroy");
-                c.m_Destroyed = true;
-            }
+            foreach (Component c in go.m_Components.ToArray()) End(c);
             foreach (Transform child in go.transform.m_Children.ToArray()) DestroyTree(child.m_GameObject);
             go.m_Destroyed = true;
+        }
+
+        /// <summary>Stops the component's coroutines, runs OnDestroy and marks it destroyed.</summary>
+        static void End(Component c)
+        {
+            foreach (Coroutine co in s_Coroutines)
+                if (co.m_Owner == c) co.m_Done = true;
+            if (c.m_Awoken) Call(c, "OnDestroy");
+            c.m_Destroyed = true;
         }
         #endregion
 
@@ -285,13 +287,6 @@ namespace UnityEngine
             s_Coroutines.Add(co);
             Advance(co);
             return co;
-        }
-
-        internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine)
-        {
-            if (owner == null) return;
-            foreach (Coroutine co in s_Coroutines)
-                if (co.m_Owner == owner && (routine == null || co.m_Stack.Contains(routine))) co.m_Done = true;
         }
 
         /// <summary>Runs the coroutine until its next yield and records what it waits for.</summary>
@@ -330,12 +325,7 @@ namespace UnityEngine
         static void ResumeCoroutines(bool endOfFrame)
         {
             foreach (Coroutine co in s_Coroutines.ToArray())
-            {
-                if (co.m_Done) continue;
-                MonoBehaviour o = co.m_Owner;
-                if (o.m_Destroyed || o.m_GameObject == null || !o.m_GameObject.activeInHierarchy) { co.m_Done = true; continue; }
-                if (IsReady(co, endOfFrame)) Advance(co);
-            }
+                if (!co.m_Done && IsReady(co, endOfFrame)) Advance(co);
         }
         #endregion
     }

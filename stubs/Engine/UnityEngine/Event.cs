@@ -15,8 +15,6 @@ namespace UnityEngine
         /// <summary>Pointer position in GUI coordinates (y down from the top).</summary>
         public Vector2 mousePosition { get; set; }
 
-        public Event() { }
-
         public Event(EventType type, Vector2 mousePosition) { this.type = type; this.mousePosition = mousePosition; }
     }
 }

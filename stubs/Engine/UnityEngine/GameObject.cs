@@ -16,8 +16,6 @@ namespace UnityEngine
         internal bool m_DontDestroy;
         Transform m_Transform;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name) : this(name, false) { }
 
         internal GameObject(string name, bool asset)

@@ -12,7 +12,6 @@ namespace UnityEngine
         public const float Infinity = float.PositiveInfinity;
 
         public static float Abs(float f) => Math.Abs(f);
-        public static int Abs(int i) => Math.Abs(i);
         public static float Sqrt(float f) => (float)Math.Sqrt(f);
         public static float Atan(float f) => (float)Math.Atan(f);
         public static float Min(float a, float b) => a < b ? a : b;

@@ -17,9 +17,5 @@ namespace UnityEngine
             }
             return EngineHost.StartCoroutine(this, routine);
         }
-
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.m_Done = true; }
-
-        public void StopAllCoroutines() => EngineHost.StopCoroutines(this, null);
     }
 }

@@ -43,10 +43,6 @@ namespace UnityEngine
         }
 
         /// <summary>Copies a prefab asset or a live object (with its children and components) into the scene.</summary>
-        public static Object Instantiate(Object original) => Prefab.Clone(original, null);
-
-        public static T Instantiate<T>(T original) where T : Object => (T)Prefab.Clone(original, null);
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Prefab.Clone(original, parent);
+        public static Object Instantiate(Object original) => Prefab.Clone(original);
     }
 }

@@ -6,8 +6,8 @@ namespace UnityEngine
     /// <summary>A half-line from origin along direction.</summary>
     public struct Ray
     {
-        public Vector3 origin { get; set; }
-        public Vector3 direction { get; set; }
+        public Vector3 origin { get; }
+        public Vector3 direction { get; }
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
     }
 
@@ -17,15 +17,15 @@ namespace UnityEngine
         public Collider collider { get; set; }
     }
 
-    /// <summary>Base of colliders.</summary>
-    public class Collider : Component
+    /// <summary>Base of colliders (BoxCollider is the only kind).</summary>
+    public abstract class Collider : Component
     {
         /// <summary>Disabled colliders take part in no contact or raycast.</summary>
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
 
         /// <summary>World-space axis-aligned bounds (min, max).</summary>
-        internal virtual bool GetBounds(out Vector3 min, out Vector3 max) { min = max = Vector3.zero; return false; }
+        internal abstract void GetBounds(out Vector3 min, out Vector3 max);
     }
 
     /// <summary>A box collider; its world box is the local box through the object's transform chain.</summary>
@@ -34,7 +34,7 @@ namespace UnityEngine
         public Vector3 center { get; set; } = Vector3.zero;
         public Vector3 size { get; set; } = Vector3.one;
 
-        internal override bool GetBounds(out Vector3 min, out Vector3 max)
+        internal override void GetBounds(out Vector3 min, out Vector3 max)
         {
             min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
             max = -min;
@@ -46,7 +46,6 @@ namespace UnityEngine
                 min = new Vector3(Mathf.Min(min.x, p.x), Mathf.Min(min.y, p.y), Mathf.Min(min.z, p.z));
                 max = new Vector3(Mathf.Max(max.x, p.x), Mathf.Max(max.y, p.y), Mathf.Max(max.z, p.z));
             }
-            return true;
         }
     }
 
@@ -79,7 +78,8 @@ namespace UnityEngine
             float best = float.MaxValue;
             foreach (Collider c in LiveColliders())
             {
-                if ((layerMask & (1 << c.gameObject.layer)) == 0 || !c.GetBounds(out Vector3 min, out Vector3 max)) continue;
+                if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
+                c.GetBounds(out Vector3 min, out Vector3 max);
                 if (HitBox(ray, min, max, out float t) && t <= maxDistance && t < best)
                 {
                     best = t;
@@ -116,9 +116,14 @@ namespace UnityEngine
         {
             List<Collider> list = new List<Collider>();
             foreach (Collider c in LiveColliders())
-                if (c.GetBounds(out Vector3 a, out Vector3 b) && a.x <= max.x && min.x <= b.x && a.y <= max.y && min.y <= b.y) list.Add(c);
+            {
+                c.GetBounds(out Vector3 a, out Vector3 b);
+                if (OverlapXY(a, b, min, max)) list.Add(c);
+            }
             return list;
         }
+
+        static bool OverlapXY(Vector3 a0, Vector3 a1, Vector3 b0, Vector3 b1) => a0.x <= b1.x && b0.x <= a1.x && a0.y <= b1.y && b0.y <= a1.y;
 
         static List<Collider> LiveColliders()
         {
@@ -140,9 +145,7 @@ namespace UnityEngine
                 {
                     Transform ti = cols[i].transform, tj = cols[j].transform;
                     if (ti.IsChildOf(tj) || tj.IsChildOf(ti) || s_IgnoredLayers.Contains((cols[i].gameObject.layer, cols[j].gameObject.layer))) continue;
-                    var (a0, a1) = boxes[i];
-                    var (b0, b1) = boxes[j];
-                    if (a0.x <= b1.x && b0.x <= a1.x && a0.y <= b1.y && b0.y <= a1.y) now.Add((cols[i], cols[j]));
+                    if (OverlapXY(boxes[i].Item1, boxes[i].Item2, boxes[j].Item1, boxes[j].Item2)) now.Add((cols[i], cols[j]));
                 }
             List<(Collider, Collider)> ended = new List<(Collider, Collider)>();
             foreach (var pair in s_Contacts) if (!now.Contains(pair)) ended.Add(pair);
@@ -151,7 +154,7 @@ namespace UnityEngine
             foreach (var pair in ended)
             {
                 s_Contacts.Remove(pair);
-                if (!pair.Item1.m_Destroyed && !pair.Item2.m_Destroyed) Notify(pair.Item1, pair.Item2, false);
+                Notify(pair.Item1, pair.Item2, false);
             }
         }
 

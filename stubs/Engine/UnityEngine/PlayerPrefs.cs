@@ -34,29 +34,24 @@ namespace UnityEngine
             Save();
         }
 
-        public static int GetInt(string key, int defaultValue = 0) =>
-            Values.TryGetValue(key, out JsonElement v) && v.ValueKind == JsonValueKind.Number && v.TryGetInt32(out int i) ? i : defaultValue;
+        /// <summary>The int under key, 0 when missing.</summary>
+        public static int GetInt(string key) =>
+            Values.TryGetValue(key, out JsonElement v) && v.ValueKind == JsonValueKind.Number && v.TryGetInt32(out int i) ? i : 0;
 
-        public static float GetFloat(string key, float defaultValue = 0f) =>
-            Values.TryGetValue(key, out JsonElement v) && v.ValueKind == JsonValueKind.Number ? v.GetSingle() : defaultValue;
-
-        public static string GetString(string key, string defaultValue = "") =>
-            Values.TryGetValue(key, out JsonElement v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultValue;
+        /// <summary>The string under key, "" when missing.</summary>
+        public static string GetString(string key) =>
+            Values.TryGetValue(key, out JsonElement v) && v.ValueKind == JsonValueKind.String ? v.GetString() : "";
 
         public static void SetInt(string key, int value) => Put(key, value);
-        public static void SetFloat(string key, float value) => Put(key, value);
         public static void SetString(string key, string value) => Put(key, value ?? "");
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-
-        public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
 
         public static void DeleteAll() { Values.Clear(); Save(); }
 
         /// <summary>Forgets the loaded values; the file is read again on next use.</summary>
         internal static void Clear() => s_Values = null;
 
-        /// <summary>Writes the file (every setter already does).</summary>
-        public static void Save()
+        /// <summary>Writes the file (every setter does).</summary>
+        static void Save()
         {
             string dir = Path.GetDirectoryName(FilePath);
             if (!string.IsNullOrEmpty(dir)) Directory.CreateDirectory(dir);

@@ -16,22 +16,18 @@ namespace UnityEngine
         static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
 
         #region Clone
-        /// <summary>Copies a GameObject (or a component's GameObject) with its children and components into the scene.</summary>
-        internal static Object Clone(Object original, Transform parent)
+        /// <summary>Copies a GameObject (or a component's GameObject) with its children and components into the scene, at the original's world place.</summary>
+        internal static Object Clone(Object original)
         {
             GameObject src = original as GameObject ?? (original as Component)?.gameObject;
             if (src == null) throw new ArgumentException("Instantiate: the original is null or not a GameObject/Component");
             Dictionary<Object, Object> map = new Dictionary<Object, Object>();
             GameObject root = CopyTree(src, map);
-            foreach (KeyValuePair<Object, Object> pair in map.ToArray())
+            foreach (KeyValuePair<Object, Object> pair in map)
                 if (pair.Key is Component sc && !(sc is Transform)) CopyFields(sc, (Component)pair.Value, map);
             root.name = src.name + "(Clone)";
-            if (parent != null) root.transform.SetParent(parent, false);
-            else
-            {
-                root.transform.localPosition = src.transform.position;
-                root.transform.localRotation = src.transform.rotation;
-            }
+            root.transform.localPosition = src.transform.position;
+            root.transform.localRotation = src.transform.rotation;
             MakeLive(root);
             if (root.activeInHierarchy) EngineHost.OnActiveChanged(root, true);
             return map[original];
@@ -210,9 +206,7 @@ namespace UnityEngine
             if (type == typeof(string)) return v.ValueKind == JsonValueKind.String ? v.GetString() : v.GetRawText();
             if (type == typeof(bool)) return v.GetBoolean();
             if (type.IsEnum) return v.ValueKind == JsonValueKind.String ? Enum.Parse(type, v.GetString(), true) : Enum.ToObject(type, v.GetInt64());
-            if (type.IsPrimitive || type == typeof(decimal)) return System.Convert.ChangeType(v.GetDouble(), type);
-            if (type == typeof(object))
-                return v.ValueKind switch { JsonValueKind.Number => v.GetDouble(), JsonValueKind.True => true, JsonValueKind.False => false, _ => v.ToString() };
+            if (type.IsPrimitive) return System.Convert.ChangeType(v.GetDouble(), type);
             if (type == typeof(Vector2) || type == typeof(Vector3) || type == typeof(Color) || type == typeof(Quaternion))
             {
                 float[] f = v.EnumerateArray().Select(x => x.GetSingle()).ToArray();

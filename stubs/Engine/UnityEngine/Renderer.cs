@@ -16,9 +16,6 @@ namespace UnityEngine
         /// <summary>Play time in seconds (set from the prefab).</summary>
         public float duration = 1f;
 
-        /// <summary>Starts playing whenever the object becomes active (Unity's default).</summary>
-        public bool playOnAwake = true;
-
         /// <summary>Collision module: while playing, a collider met by the particles' box sends OnParticleCollision(its GameObject) to this object's scripts, once a play (set from the prefab).</summary>
         public bool sendCollisionMessages;
 
@@ -29,7 +26,8 @@ namespace UnityEngine
 
         public bool isPlaying => m_Playing;
 
-        void OnEnable() { if (playOnAwake) Begin(); }
+        /// <summary>Plays whenever the object becomes active (Unity's default play-on-awake).</summary>
+        void OnEnable() => Begin();
 
         public void Play() => Play(true);
 

@@ -1,7 +1,6 @@
 // Stand-in for Unity's UnityEngine.Resources, TextAsset and AssetBundle (engine stand-in; not the real engine), written for this project's callers.
 using System.Collections.Generic;
 using System.IO;
-using System.Text;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -12,7 +11,6 @@ namespace UnityEngine
         readonly byte[] m_Bytes;
         internal TextAsset(string name, byte[] bytes) { this.name = name; m_Bytes = bytes; }
         public byte[] bytes => m_Bytes;
-        public string text => Encoding.UTF8.GetString(m_Bytes);
     }
 
     /// <summary>An asset bundle (none are loaded off the real engine).</summary>

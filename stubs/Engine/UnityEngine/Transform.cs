@@ -16,8 +16,8 @@ namespace UnityEngine
         internal Transform() { }
 
         #region Hierarchy
-        /// <summary>Parent; setting it keeps the local position, rotation and scale.</summary>
-        public Transform parent { get => m_Parent; set => SetParent(value, false); }
+        /// <summary>Parent; setting it keeps the world position, rotation and scale (as SetParent(p, true)).</summary>
+        public Transform parent { get => m_Parent; set => SetParent(value, true); }
 
         /// <summary>Re-parents; with worldPositionStays the world position, rotation and scale are kept.</summary>
         public void SetParent(Transform p, bool worldPositionStays)

@@ -61,7 +61,7 @@ namespace UnityEngine
 
         public string text { get { Wait(); return m_Bytes == null ? "" : Encoding.UTF8.GetString(m_Bytes); } }
 
-        void Wait() { try { m_Task.Wait(); } catch (AggregateException) { } }
+        void Wait() => m_Task.Wait();
 
         public void Dispose() { }
     }
