@@ -9,6 +9,8 @@ using Bow.Data;
 using Bow.Data.Table;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using PublicData.Player;
+using PublicData.SocketData;
 using PublicLibrary.Helper;
 using ServerLibrary;
 
@@ -29,7 +31,7 @@ namespace GameServer
         private const int AddGoldNum = 5, GuardPosCount = 3, MaxQueue = 5;
         /// <summary>The client starts its battle timer this many seconds after the battle loads.</summary>
         private const int TimerDelay = 5;
-        /// <summary>RemoveGuard reason of an upgrade: anything but ChangeGuard (1) refunds nothing.</summary>
+        /// <summary>RemoveGuard reason of an upgrade: anything but ChangeGuard refunds nothing.</summary>
         private const int RemoveForUpgrade = 2;
 
         private readonly object m_lock = new object();
@@ -63,12 +65,6 @@ namespace GameServer
             m_skills = fightData.SkillDic;
             m_config = Load<ConfigData>(tablesPath, "config_sc").ConfigDic;
             m_server = new BaseServer(this);
-        }
-
-        /// <summary>The listening server (Port, Clients).</summary>
-        public BaseServer Server
-        {
-            get { return m_server; }
         }
 
         #region 主体功能
@@ -226,7 +222,7 @@ namespace GameServer
                     // Bought when the player still has one left and the queue has room; built
                     // after its ready time, the queue one after the other.
                     bool ok = m_soldiers.ContainsKey(id) && b.Left.TryGetValue(id, out int left) && left > 0
-                        && b.Queue.Count < MaxQueue && m_soldiers[id].SoldierType != 3;
+                        && b.Queue.Count < MaxQueue && m_soldiers[id].SoldierType != (int)SoldierType.Guard;
                     SendTo(b, 15, new JObject { ["ID"] = id, ["IsOK"] = ok });
                     if (ok)
                     {
@@ -236,9 +232,6 @@ namespace GameServer
                             BuildHead(b);
                         }
                     }
-                    break;
-                case 1:
-                    SendTo(b, 1, NewSoldier(b, id, SelfTeam));
                     break;
                 case 11:
                     SendTo(b, 11, NewGuard(b, id, (int)req["GuardPlace"]));
@@ -259,7 +252,7 @@ namespace GameServer
                 case 4:
                     if (b.Guards.TryGetValue(id, out JObject removed))
                     {
-                        SendTo(b, 4, new JObject { ["RemoveMode"] = 1, ["GoldNum"] = m_upgrades[(int)removed["Id"]].DelGold,
+                        SendTo(b, 4, new JObject { ["RemoveMode"] = (int)GuardRemoveReason.ChangeGuard, ["GoldNum"] = m_upgrades[(int)removed["Id"]].DelGold,
                             ["GuardId"] = removed["Id"], ["LivingId"] = id });
                     }
                     break;
@@ -423,8 +416,9 @@ namespace GameServer
                 SoldierInfo info = m_soldiers[int.Parse(pair.Split(',')[0])];
                 int count = int.Parse(pair.Split(',')[1]);
                 list.Add(new JObject { ["ID"] = info.Id, ["Count"] = count, ["DisplayOrder"] = info.DisplayOrder });
-                Dictionary<int, int> limits = info.SoldierType == 1 ? troops : info.SoldierType == 2 || info.SoldierType == 4 ? dragons : null;
-                int key = info.SoldierType == 1 ? (int)info.KindType : info.SoldierType;
+                SoldierType type = (SoldierType)info.SoldierType;
+                Dictionary<int, int> limits = type == SoldierType.Troops ? troops : type == SoldierType.Knight || type == SoldierType.Dragon ? dragons : null;
+                int key = type == SoldierType.Troops ? (int)info.KindType : info.SoldierType;
                 if (limits != null)
                 {
                     limits[key] = limits.GetValueOrDefault(key) + count;
@@ -484,7 +478,7 @@ namespace GameServer
                     break;
                 case 4:
                     b.Guards.Remove(living);
-                    if ((int)msg["RemoveMode"] == 1)
+                    if ((int)msg["RemoveMode"] == (int)GuardRemoveReason.ChangeGuard)
                     {
                         b.Gold += m_upgrades[(int)msg["GuardId"]].DelGold;
                     }

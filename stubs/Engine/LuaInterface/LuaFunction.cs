@@ -37,10 +37,5 @@ namespace LuaInterface
             }
             return LuaState.FromResults(m_closure.Call(luaArgs));
         }
-
-        /// <summary>Kept for callers: MoonSharp closures are garbage collected, no reference to release.</summary>
-        public void Dispose()
-        {
-        }
     }
 }

@@ -1,8 +1,8 @@
 // Stand-in for tolua's LuaInterface.LuaState (tolua stand-in handing the Lua work to the MoonSharp package; not the real tolua).
 using System;
 using System.Collections;
-using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 using MoonSharp.Interpreter;
@@ -22,7 +22,6 @@ namespace LuaInterface
 
         private Script m_script;
         private readonly FileSystemScriptLoader m_loader;
-        private readonly List<string> m_searchPaths = new List<string>();
 
         #endregion
 
@@ -85,15 +84,7 @@ namespace LuaInterface
         /// </summary>
         public void AddSearchPath(string fullPath)
         {
-            if (m_searchPaths.Contains(fullPath)) { return; }
-            m_searchPaths.Add(fullPath);
-
-            string[] patterns = new string[m_searchPaths.Count];
-            for (int i = 0; i < patterns.Length; i++)
-            {
-                patterns[i] = Path.Combine(m_searchPaths[i], "?.lua");
-            }
-            m_loader.ModulePaths = patterns;
+            m_loader.ModulePaths = m_loader.ModulePaths.Append(Path.Combine(fullPath, "?.lua")).ToArray();
         }
 
         /// <summary>
@@ -104,17 +95,13 @@ namespace LuaInterface
         }
 
         /// <summary>
-        /// Runs a Lua file ("Main", "Logic/Game" or "x.lua") found in the first search path holding it.
+        /// Runs a Lua file ("Main", "Logic/Game" or "x.lua") found in the first search path holding it,
+        /// as require finds a module.
         /// </summary>
         public void DoFile(string fileName)
         {
-            string name = fileName.EndsWith(".lua", StringComparison.Ordinal) ? fileName : fileName + ".lua";
-            string fullPath = Path.IsPathRooted(name) && File.Exists(name) ? name : null;
-            for (int i = 0; fullPath == null && i < m_searchPaths.Count; i++)
-            {
-                string candidate = Path.Combine(m_searchPaths[i], name);
-                if (File.Exists(candidate)) { fullPath = candidate; }
-            }
+            string name = fileName.EndsWith(".lua", StringComparison.Ordinal) ? fileName.Substring(0, fileName.Length - 4) : fileName;
+            string fullPath = m_loader.ResolveModuleName(name, m_script.Globals);
             if (fullPath == null)
             {
                 throw new FileNotFoundException("Lua file not found in the search paths: " + fileName, fileName);
@@ -154,20 +141,10 @@ namespace LuaInterface
             return this[fullPath] as LuaTable;
         }
 
-        /// <summary>
-        /// Calls the function at a dotted path and returns its results; null when there is no such function.
-        /// </summary>
-        public object[] Call(string fullPath, params object[] args)
-        {
-            LuaFunction func = GetFunction(fullPath);
-            return func == null ? null : func.Call(args);
-        }
-
         /// <summary>Drops the script; the state is unusable afterwards.</summary>
         public void Dispose()
         {
             m_script = null;
-            m_searchPaths.Clear();
         }
 
         #endregion

@@ -30,23 +30,9 @@ namespace LuaInterface
         public object this[string key]
         {
             get { return LuaState.FromDynValue(m_table.Get(key)); }
-            set { m_table.Set(key, LuaState.ToDynValue(m_table.OwnerScript, value)); }
         }
 
-        /// <summary>The value under an integer key (arrays start at 1).</summary>
-        public object this[int index]
-        {
-            get { return LuaState.FromDynValue(m_table.Get(index)); }
-            set { m_table.Set(index, LuaState.ToDynValue(m_table.OwnerScript, value)); }
-        }
-
-        /// <summary>Length of the array part (Lua's # operator).</summary>
-        public int Length
-        {
-            get { return m_table.Length; }
-        }
-
-        /// <summary>The array part, elements 1..Length, converted.</summary>
+        /// <summary>The array part, elements 1 to #table, converted.</summary>
         public object[] ToArray()
         {
             object[] items = new object[m_table.Length];
@@ -55,11 +41,6 @@ namespace LuaInterface
                 items[i] = LuaState.FromDynValue(m_table.Get(i + 1));
             }
             return items;
-        }
-
-        /// <summary>Kept for callers: MoonSharp tables are garbage collected, no reference to release.</summary>
-        public void Dispose()
-        {
         }
     }
 }

@@ -13,11 +13,6 @@ public class UIPanel : MonoBehaviour
     public int depth;
 
     /// <summary>
-    /// Opacity of the whole panel, 0 to 1.
-    /// </summary>
-    public float alpha = 1f;
-
-    /// <summary>
     /// Size of the clipped view in the panel's units; zero when the panel is not clipped (set
     /// from the prefab).
     /// </summary>
@@ -138,9 +133,8 @@ public class UIScrollView : MonoBehaviour
         }
         Vector2 size = panel.GetViewSize();
         Vector2 viewMin = panel.clipOffset - size * 0.5f;
-        Vector2 viewMax = panel.clipOffset + size * 0.5f;
-        float dx = movement == Movement.Vertical ? 0f : Restrict(min.x, max.x, viewMin.x, viewMax.x, true);
-        float dy = movement == Movement.Horizontal ? 0f : Restrict(min.y, max.y, viewMin.y, viewMax.y, false);
+        float dx = movement == Movement.Vertical ? 0f : Restrict(min.x, max.x, viewMin.x, viewMin.x + size.x, true);
+        float dy = movement == Movement.Horizontal ? 0f : Restrict(min.y, max.y, viewMin.y, viewMin.y + size.y, false);
         if (Math.Abs(dx) < 0.001f && Math.Abs(dy) < 0.001f)
         {
             return false;

@@ -97,7 +97,7 @@ public class TweenPosition : UITweener
 }
 
 /// <summary>
-/// Tweens the alpha of the widget, or else the panel, on its object.
+/// Tweens the alpha of the widget on its object.
 /// </summary>
 public class TweenAlpha : UITweener
 {
@@ -112,43 +112,12 @@ public class TweenAlpha : UITweener
     public float to = 1f;
 
     /// <summary>
-    /// The alpha of the object's widget, else its panel; 1 when it has neither.
-    /// </summary>
-    public float value
-    {
-        get
-        {
-            UIWidget widget = GetComponent<UIWidget>();
-            if (widget != null)
-            {
-                return widget.alpha;
-            }
-            UIPanel panel = GetComponent<UIPanel>();
-            return panel != null ? panel.alpha : 1f;
-        }
-        set
-        {
-            UIWidget widget = GetComponent<UIWidget>();
-            if (widget != null)
-            {
-                widget.alpha = value;
-                return;
-            }
-            UIPanel panel = GetComponent<UIPanel>();
-            if (panel != null)
-            {
-                panel.alpha = value;
-            }
-        }
-    }
-
-    /// <summary>
     /// Tweens go's alpha from what it is to alpha over duration seconds.
     /// </summary>
     public static TweenAlpha Begin(GameObject go, float duration, float alpha)
     {
         TweenAlpha tween = Get<TweenAlpha>(go);
-        tween.from = tween.value;
+        tween.from = go.GetComponent<UIWidget>().alpha;
         tween.to = alpha;
         tween.Restart(duration);
         return tween;
@@ -156,7 +125,7 @@ public class TweenAlpha : UITweener
 
     protected override void Sample(float factor)
     {
-        value = from + (to - from) * factor;
+        GetComponent<UIWidget>().alpha = from + (to - from) * factor;
     }
 }
 

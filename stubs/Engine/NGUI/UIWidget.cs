@@ -1,4 +1,5 @@
 // Stand-in for NGUI's UIWidget, UILabel and UISprite, written from this project's callers; not NGUI.
+using System;
 using UnityEngine;
 
 /// <summary>
@@ -70,6 +71,6 @@ public class UISprite : UIWidget
     public void MakePixelPerfect()
     {
         Vector3 p = transform.localPosition;
-        transform.localPosition = new Vector3(Mathf.Round(p.x), Mathf.Round(p.y), p.z);
+        transform.localPosition = new Vector3((float)Math.Round(p.x), (float)Math.Round(p.y), p.z);
     }
 }

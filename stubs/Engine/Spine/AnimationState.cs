@@ -2,23 +2,17 @@
 namespace Spine
 {
     /// <summary>
-    /// A named skeleton animation and its length.
+    /// A skeleton animation's length.
     /// </summary>
     public class Animation
     {
         /// <summary>
-        /// Creates an animation of the given name and length in seconds.
+        /// Creates an animation of the given length in seconds.
         /// </summary>
-        public Animation(string name, float duration)
+        public Animation(float duration)
         {
-            Name = name;
             Duration = duration;
         }
-
-        /// <summary>
-        /// Name of the animation.
-        /// </summary>
-        public string Name { get; private set; }
 
         /// <summary>
         /// Length of one pass in seconds at time scale 1.

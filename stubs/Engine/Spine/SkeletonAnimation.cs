@@ -48,7 +48,7 @@ public class SkeletonAnimation : MonoBehaviour
         {
             return null;
         }
-        return new Spine.Animation(name, duration);
+        return new Spine.Animation(duration);
     }
 
     /// <summary>

@@ -26,10 +26,6 @@ public static class vp_TargetEvent<T>
     /// <summary>Registers a callback for the event name on target.</summary>
     public static void Register(object target, string eventName, Action<T> callback)
     {
-        if (target == null) { throw new ArgumentNullException("target"); }
-        if (string.IsNullOrEmpty(eventName)) { throw new ArgumentNullException("eventName"); }
-        if (callback == null) { throw new ArgumentNullException("callback"); }
-
         Dictionary<string, List<Action<T>>> events;
         if (!m_callbacks.TryGetValue(target, out events))
         {

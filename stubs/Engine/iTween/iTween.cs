@@ -23,12 +23,6 @@ public class iTween : MonoBehaviour
     private Kind m_kind;
     private Vector3 m_value;
     private float m_time = 1f;
-    private float m_delay;
-    private bool m_isLocal;
-    private string m_onComplete;
-    private GameObject m_onCompleteTarget;
-    private object m_onCompleteParams;
-    private bool m_started;
     private float m_elapsed;
     private Vector3 m_start;
 
@@ -39,17 +33,15 @@ public class iTween : MonoBehaviour
     /// </summary>
     public static void MoveTo(GameObject go, Vector3 position, float time)
     {
-        Launch(go, Kind.MoveTo, position, time, null);
+        Launch(go, Kind.MoveTo, position, time);
     }
 
     /// <summary>
-    /// Moves go as args say: "position" (Vector3), "time" (seconds, default 1), "delay",
-    /// "islocal" (move the local position), "oncomplete" (a message sent at the end to
-    /// "oncompletetarget" or go, with "oncompleteparams").
+    /// Moves go as args say: "position" (Vector3), "time" (seconds, default 1).
     /// </summary>
     public static void MoveTo(GameObject go, Hashtable args)
     {
-        Launch(go, Kind.MoveTo, (Vector3)args["position"], GetFloat(args, "time", 1f), args);
+        Launch(go, Kind.MoveTo, (Vector3)args["position"], GetTime(args));
     }
 
     /// <summary>
@@ -57,16 +49,15 @@ public class iTween : MonoBehaviour
     /// </summary>
     public static void MoveAdd(GameObject go, Vector3 amount, float time)
     {
-        Launch(go, Kind.MoveAdd, amount, time, null);
+        Launch(go, Kind.MoveAdd, amount, time);
     }
 
     /// <summary>
-    /// Adds to go's local scale as args say: "amount" (Vector3), "time" (seconds, default 1),
-    /// "delay", and "oncomplete" as for <see cref="MoveTo(GameObject, Hashtable)"/>.
+    /// Adds to go's local scale as args say: "amount" (Vector3), "time" (seconds, default 1).
     /// </summary>
     public static void ScaleAdd(GameObject go, Hashtable args)
     {
-        Launch(go, Kind.ScaleAdd, (Vector3)args["amount"], GetFloat(args, "time", 1f), args);
+        Launch(go, Kind.ScaleAdd, (Vector3)args["amount"], GetTime(args));
     }
 
     /// <summary>
@@ -75,14 +66,14 @@ public class iTween : MonoBehaviour
     /// </summary>
     public static void ShakePosition(GameObject go, Vector3 amount, float time)
     {
-        Launch(go, Kind.ShakePosition, amount, time, null);
+        Launch(go, Kind.ShakePosition, amount, time);
     }
 
     #endregion
 
     #region Tween
 
-    private static void Launch(GameObject go, Kind kind, Vector3 value, float time, Hashtable args)
+    private static void Launch(GameObject go, Kind kind, Vector3 value, float time)
     {
         foreach (iTween running in go.GetComponents<iTween>())
         {
@@ -96,76 +87,45 @@ public class iTween : MonoBehaviour
         tween.m_kind = kind;
         tween.m_value = value;
         tween.m_time = time;
-        if (args != null)
-        {
-            tween.m_delay = GetFloat(args, "delay", 0f);
-            tween.m_isLocal = args.ContainsKey("islocal") && (bool)args["islocal"];
-            tween.m_onComplete = args["oncomplete"] as string;
-            tween.m_onCompleteTarget = args["oncompletetarget"] as GameObject;
-            tween.m_onCompleteParams = args["oncompleteparams"];
-        }
     }
 
-    private static float GetFloat(Hashtable args, string key, float fallback)
+    private static float GetTime(Hashtable args)
     {
-        return args.ContainsKey(key) ? Convert.ToSingle(args[key]) : fallback;
+        return args.ContainsKey("time") ? Convert.ToSingle(args["time"]) : 1f;
     }
 
-    private Vector3 Position
+    /// <summary>
+    /// The tween starts from where the object is when its first frame comes.
+    /// </summary>
+    private void Start()
     {
-        get { return m_isLocal ? transform.localPosition : transform.position; }
-        set
-        {
-            if (m_isLocal)
-            {
-                transform.localPosition = value;
-            }
-            else
-            {
-                transform.position = value;
-            }
-        }
+        m_start = m_kind == Kind.ScaleAdd ? transform.localScale : transform.position;
     }
 
     private void Update()
     {
-        if (m_delay > 0f)
-        {
-            m_delay -= Time.deltaTime;
-            return;
-        }
-        if (!m_started)
-        {
-            m_started = true;
-            m_start = m_kind == Kind.ScaleAdd ? transform.localScale : Position;
-        }
         m_elapsed += Time.deltaTime;
         float t = m_time > 0f ? Mathf.Clamp01(m_elapsed / m_time) : 1f;
         switch (m_kind)
         {
             case Kind.MoveTo:
-                Position = m_start + (m_value - m_start) * t;
+                transform.position = m_start + (m_value - m_start) * t;
                 break;
             case Kind.MoveAdd:
-                Position = m_start + m_value * t;
+                transform.position = m_start + m_value * t;
                 break;
             case Kind.ScaleAdd:
                 transform.localScale = m_start + m_value * t;
                 break;
             case Kind.ShakePosition:
                 float left = t < 1f ? 1f - t : 0f;
-                Position = m_start + new Vector3(Shake(m_value.x), Shake(m_value.y), Shake(m_value.z)) * left;
+                transform.position = m_start + new Vector3(Shake(m_value.x), Shake(m_value.y), Shake(m_value.z)) * left;
                 break;
         }
         if (t >= 1f)
         {
             enabled = false;
             Destroy(this);
-            if (!string.IsNullOrEmpty(m_onComplete))
-            {
-                GameObject target = m_onCompleteTarget != null ? m_onCompleteTarget : gameObject;
-                target.SendMessage(m_onComplete, m_onCompleteParams, SendMessageOptions.DontRequireReceiver);
-            }
         }
     }
 
