@@ -18,14 +18,6 @@ public class CountDownScript : MonoBehaviour
     private bool m_showHour;
     #endregion
 
-    /// <summary>
-    /// Seconds still to count.
-    /// </summary>
-    public int LeftTime
-    {
-        get { return m_leftTime; }
-    }
-
     #region 主体功能
     /// <summary>
     /// Starts counting down from totalTime seconds, shown as "mm:ss" (or "hh:mm:ss" with

@@ -366,11 +366,8 @@ public class MainCameraScale : MonoBehaviour
 			this.newPosition2 = Input.GetTouch(1).position;
 		}
 		this.HandleMouseInput();
-		// Mouse and wheel input (desktop) when no finger is down.
-		if (Input.touchCount == 0)
-		{
-			this.HandlePCInput();
-		}
+		// Mouse and wheel input (desktop).
+		this.HandlePCInput();
 		if (this.isCameraScale && !LuaToCSFunction.IsEnterMainValue())
 		{
 			this.ModifyCameraSize();

@@ -26,14 +26,6 @@ public class Task
         }
     }
 
-    /// <summary>
-    /// True from Start until the routine ends or is stopped.
-    /// </summary>
-    public bool Running
-    {
-        get { return m_running; }
-    }
-
     #region 主体功能
     /// <summary>
     /// Starts the routine; it runs to its first yield at once. Does nothing while running.

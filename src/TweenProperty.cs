@@ -1,10 +1,9 @@
 using System;
 using System.Collections;
-using System.Reflection;
 using UnityEngine;
 
 /// <summary>
-/// Tweens one float property (or field) of a component over time, e.g. a progress bar's "value"
+/// Tweens one float property of a component over time, e.g. a progress bar's "value"
 /// or a sprite's "fillAmount".
 /// </summary>
 public class TweenProperty : MonoBehaviour
@@ -63,15 +62,6 @@ public class TweenProperty : MonoBehaviour
 
     private void SetValue(float value)
     {
-        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-        PropertyInfo property = m_target.GetType().GetProperty(m_property, flags);
-        if (property != null)
-        {
-            property.SetValue(m_target, value);
-        }
-        else
-        {
-            m_target.GetType().GetField(m_property, flags).SetValue(m_target, value);
-        }
+        m_target.GetType().GetProperty(m_property).SetValue(m_target, value);
     }
 }

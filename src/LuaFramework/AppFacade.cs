@@ -82,23 +82,18 @@ namespace LuaFramework
         }
 
         /// <summary>
-        /// Sends a framework message. "UpdateMessage" (a failed update step) is written to the log
-        /// and shown on the loading view's status line while that view is up.
+        /// Sends a framework message. "UpdateMessage" (a failed update step), the only one, is
+        /// written to the log and shown on the loading view's status line while that view is up.
         /// </summary>
         public void SendMessageCommand(string name, object body)
         {
-            switch (name)
+            if (name == "UpdateMessage")
             {
-                case "UpdateMessage":
-                    Debug.LogWarning("UpdateMessage: " + body);
-                    if (GUIManager.Instance.LoadingView.IsShow)
-                    {
-                        GUIManager.Instance.LoadingView.SetUpdateInfo(Convert.ToString(body), LoadState.Check_Res);
-                    }
-                    break;
-                default:
-                    Debug.LogWarning("AppFacade: no listener for message " + name);
-                    break;
+                Debug.LogWarning("UpdateMessage: " + body);
+                if (GUIManager.Instance.LoadingView.IsShow)
+                {
+                    GUIManager.Instance.LoadingView.SetUpdateInfo(Convert.ToString(body), LoadState.Check_Res);
+                }
             }
         }
         #endregion

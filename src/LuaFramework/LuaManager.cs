@@ -83,15 +83,13 @@ namespace LuaFramework
 
         /// <summary>
         /// Binds the C# types the Lua scripts use, as tolua's binder does: a type's static members
-        /// (e.g. SocketManager.Instance) and the ClientType values as numbers.
+        /// (e.g. SocketManager.Instance), the panel manager (PanelManager:CreatePanel) and the
+        /// ClientType values as numbers.
         /// </summary>
         private void Bind()
         {
             m_lua["SocketManager"] = typeof(Bow.Network.SocketManager);
             m_lua["GUIManager"] = typeof(Bow.UI.GUIManager);
-            m_lua["ConfigManager"] = typeof(Bow.Data.ConfigManager);
-            m_lua["LuaToCSFunction"] = typeof(Bow.LuaToCS.LuaToCSFunction);
-            m_lua["LuaByteBuffer"] = typeof(LuaByteBuffer);
             m_lua["PanelManager"] = facade.GetManager<PanelManager>("PanelManager");
 
             Dictionary<string, object> clientType = new Dictionary<string, object>();

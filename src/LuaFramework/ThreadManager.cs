@@ -51,17 +51,8 @@ namespace LuaFramework
                     }
                     item = m_events.Dequeue();
                 }
-                NotiData result = null;
-                switch (item.Key.Key)
-                {
-                    case "UpdateDownload":
-                        result = OnDownloadFile(item.Key.evParams);
-                        break;
-                    default:
-                        Debug.LogWarning("ThreadManager: unknown event " + item.Key.Key);
-                        break;
-                }
-                if (result != null && item.Value != null)
+                NotiData result = item.Key.Key == "UpdateDownload" ? OnDownloadFile(item.Key.evParams) : null;
+                if (result != null)
                 {
                     Action<NotiData> func = item.Value;
                     Loom.QueueOnMainThread(() => func(result));

@@ -19,12 +19,6 @@ namespace ServerLibrary
         private object m_lock = new object();
 
         /// <summary>
-        /// Called on the receive thread when the other side closed the connection or it failed;
-        /// not called after Disconnect.
-        /// </summary>
-        public Action<BaseClient> Disconnected;
-
-        /// <summary>
         /// A client whose packets go to handler; connect it with Connect.
         /// </summary>
         public BaseClient(IRecvHandler handler)
@@ -100,7 +94,7 @@ namespace ServerLibrary
         }
 
         /// <summary>
-        /// Closes the connection; Disconnected is not called.
+        /// Closes the connection.
         /// </summary>
         public void Disconnect()
         {
@@ -125,7 +119,7 @@ namespace ServerLibrary
         }
 
         /// <summary>
-        /// Reads frames until the socket closes, then reports the close unless Disconnect made it.
+        /// Reads frames until the socket closes, then forgets the connection.
         /// </summary>
         private void ReceiveLoop(Socket socket)
         {
@@ -147,11 +141,9 @@ namespace ServerLibrary
             {
             }
 
-            bool closedByOtherSide;
             lock (m_lock)
             {
-                closedByOtherSide = m_socket == socket;
-                if (closedByOtherSide)
+                if (m_socket == socket)
                 {
                     m_socket = null;
                 }
@@ -160,10 +152,6 @@ namespace ServerLibrary
             if (m_server != null)
             {
                 m_server.RemoveClient(this);
-            }
-            if (closedByOtherSide && Disconnected != null)
-            {
-                Disconnected(this);
             }
         }
     }

@@ -4,15 +4,13 @@ namespace Bow.Audio
 {
     /// <summary>
     /// Plays the game's sounds and background music by name. This build has no sound output, so
-    /// it only keeps what is playing and logs each change of background music.
+    /// it only logs each change of background music.
     /// </summary>
     public class AudioManager
     {
         #region Field
         private static AudioManager m_instance;
         private string m_bgMusic = string.Empty;
-        private bool m_bgLoop;
-        private string m_lastSound = string.Empty;
         #endregion
 
         /// <summary>
@@ -30,29 +28,12 @@ namespace Bow.Audio
             }
         }
 
-        /// <summary>
-        /// The background music playing now (empty before any).
-        /// </summary>
-        public string BgMusic
-        {
-            get { return m_bgMusic; }
-        }
-
-        /// <summary>
-        /// The sound effect started last (empty before any).
-        /// </summary>
-        public string LastSound
-        {
-            get { return m_lastSound; }
-        }
-
         #region 主体功能
         /// <summary>
         /// Plays a sound effect; once: played a single time rather than looped.
         /// </summary>
         public void Play(string name, bool once)
         {
-            m_lastSound = name;
         }
 
         /// <summary>
@@ -66,7 +47,6 @@ namespace Bow.Audio
                 return;
             }
             m_bgMusic = name;
-            m_bgLoop = loop;
             Debug.Log("Background music: " + name + (loop ? " (loop)" : string.Empty));
         }
         #endregion

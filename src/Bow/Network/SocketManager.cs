@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Threading;
 using Bow.Data;
 using LuaFramework;
@@ -28,7 +27,6 @@ namespace Bow.Network
         private static SocketManager m_instance;
         private GameSocketOut m_out = new GameSocketOut();
         private SocketReceived m_received = new SocketReceived();
-        private Dictionary<ClientType, BaseClient> m_clientDic = new Dictionary<ClientType, BaseClient>();
         #endregion
 
         /// <summary>
@@ -108,7 +106,7 @@ namespace Bow.Network
         /// </summary>
         public void DisConnect()
         {
-            foreach (BaseClient client in m_clientDic.Values)
+            foreach (BaseClient client in m_out.GetClientDic().Values)
             {
                 client.Disconnect();
             }
@@ -120,7 +118,7 @@ namespace Bow.Network
         public void DisFightConnect()
         {
             BaseClient client;
-            if (m_clientDic.TryGetValue(ClientType.Fight, out client))
+            if (m_out.GetClientDic().TryGetValue(ClientType.Fight, out client))
             {
                 client.Disconnect();
             }
@@ -128,15 +126,14 @@ namespace Bow.Network
         #endregion
 
         /// <summary>
-        /// The client of type, made and registered on first use.
+        /// The client of type (kept by Out), made and registered on first use.
         /// </summary>
         private BaseClient GetClient(ClientType type)
         {
             BaseClient client;
-            if (!m_clientDic.TryGetValue(type, out client))
+            if (!m_out.GetClientDic().TryGetValue(type, out client))
             {
                 client = new BaseClient(m_received);
-                m_clientDic.Add(type, client);
                 m_out.AddClient(type, client);
                 if (type == ClientType.Fight)
                 {
