@@ -18,8 +18,7 @@ namespace Host
     {
         private const string Usage = "Host [--data DIR] [--content DIR] [--new-player] [--debug] [--update URL]"
             + " [--main HOST:PORT] [--fight HOST:PORT (default: the main one)] [--seconds N]\n"
-            + "stdin: click <path> (sends OnClick to the object at that path, e.g. TroopView/Grid/SoldierCreateBtn(Clone)_1),"
-            + " ls <path> (its children), quit";
+            + "stdin: click <path> (sends OnClick to the object at that path, e.g. TroopView/Grid/SoldierCreateBtn(Clone)_1), quit";
 
         /// <summary>
         /// Runs the game until the given seconds pass or it quits.
@@ -101,20 +100,13 @@ namespace Host
             {
                 Application.Quit();
             }
-            else if (command.StartsWith("click ") || command.StartsWith("ls "))
+            else if (command.StartsWith("click "))
             {
-                string path = command.Substring(command.IndexOf(' ') + 1).Trim();
+                string path = command.Substring(6).Trim();
                 GameObject go = GameObject.Find(path);
                 if (go == null)
                 {
                     Debug.Log("Host: no object " + path);
-                }
-                else if (command.StartsWith("ls "))
-                {
-                    foreach (Transform child in go.transform)
-                    {
-                        Debug.Log("Host: " + path + "/" + child.name + (child.gameObject.activeSelf ? "" : " (inactive)"));
-                    }
                 }
                 else
                 {

@@ -10,11 +10,6 @@ namespace Host
     public static class SceneBuilder
     {
         /// <summary>
-        /// Layer of the UI objects (Unity's "UI" layer); it makes no contacts with the battle.
-        /// </summary>
-        public const int UILayer = 5;
-
-        /// <summary>
         /// The UI sits this far above the battle, so UI boxes never touch battle boxes.
         /// </summary>
         private static readonly Vector3 UIRootPosition = new Vector3(0f, 10000f, 0f);
@@ -25,10 +20,6 @@ namespace Host
         /// </summary>
         public static GameStart BuildStartScene(bool newPlayer, bool isDebug)
         {
-            for (int i = 0; i < 32; i++)
-            {
-                Physics.IgnoreLayerCollision(UILayer, i);
-            }
             BuildCommon();
             GameObject go = new GameObject("GameStart");
             go.SetActive(false);
@@ -84,7 +75,6 @@ namespace Host
             // the UI camera. It lies in the UI, so it never meets a bullet.
             GameObject drag = new GameObject("SceneDrag");
             drag.tag = "Scene";
-            drag.layer = UILayer;
             drag.transform.SetParent(uiRoot, false);
             drag.transform.localPosition = new Vector3(0f, 0f, 100f);
             drag.AddComponent<BoxCollider>().size = new Vector3(Screen.width, Screen.height, 1f);
@@ -149,11 +139,9 @@ namespace Host
         private static Transform UIRoot()
         {
             GameObject root = new GameObject("UI_Root");
-            root.layer = UILayer;
             root.transform.position = UIRootPosition;
             root.transform.localScale = Vector3.one * (2f / Screen.height);
             Camera cam = NewCamera("Camera", root.transform, new Vector3(0f, 0f, -100f), 1f);
-            cam.gameObject.layer = UILayer;
             cam.gameObject.AddComponent<UICamera>();
             return root.transform;
         }

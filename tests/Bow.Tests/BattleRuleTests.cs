@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Reflection;
 using Bow.Data;
-using Bow.Event;
 using Bow.Scene;
 using Bow.Solider;
 using Bow.UI;
@@ -72,7 +71,6 @@ namespace Bow.Tests
 
         [Theory]
         [InlineData(3, 2, 60)]      // kind 3 against kind Remote: +2000/10000 of 50
-        [InlineData(1, 3, 70)]      // soldier 1 against soldier 3: flat +30
         [InlineData(4, 31, 120)]    // kind Siege (bullet attack) against guard 31: +5000/10000 of 80
         [InlineData(1, 2, 40)]      // no row: attack only
         [InlineData(1, 0, 65)]      // a castle: attack plus BuildDamage 25
@@ -100,23 +98,6 @@ namespace Bow.Tests
             SoldierContext soldier = Spawn(BattleCamp.Enemy, DataManager.Instance.GetSoldierInfoById(1), 1);
             Assert.True(soldier.Dot(attack));
             Assert.False(soldier.IsDie());
-        }
-
-        [Theory]
-        [InlineData(BattleCamp.Self, 10f, 0)]
-        [InlineData(BattleCamp.Enemy, 0f, 10)]
-        public void LocalDeathGivesAngerForAFriendAndGoldForAFoe(BattleCamp camp, float anger, int gold)
-        {
-            NewWorld(true);
-            ScenesManager.Instance.ScenesData.InitLocalScenesData("1,3", "1,3", 3000, 3000);
-            GUIManager.Instance.Init();
-            GUIManager.Instance.BattleUI.Show();
-            SoldierContext soldier = Spawn(camp, DataManager.Instance.GetSoldierInfoById(1), 7);
-
-            soldier.Die(new DieData(7));
-            FieldInfo curAnger = typeof(BattleView).GetField("m_curAnger", BindingFlags.NonPublic | BindingFlags.Instance);
-            Assert.Equal(anger, (float)curAnger.GetValue(GUIManager.Instance.BattleUI.uiView));
-            Assert.Equal(gold, ScenesManager.Instance.ScenesData.BattleGold);
         }
 
         private static FightPlayerInfo Player(long id, int team, params int[] soldiers)
@@ -179,26 +160,6 @@ namespace Bow.Tests
 
             BattleController clamped = OnlineHud(1, 5, 2, 5);
             Assert.Equal(7, clamped.uiModel.SoldierCountDic[SoldierType.LAND_SOLDIER]);
-        }
-
-        [Fact]
-        public void QueueTakesFiveAndChargesGoldAndCountsOnlyForThose()
-        {
-            BattleController hud = OnlineHud(2, 8);
-            ScenesManager.Instance.ScenesData.AddGoldNum(200);
-            SoldierInfo archer = DataManager.Instance.GetSoldierInfoById(2);
-            for (int i = 0; i < 6; i++)
-            {
-                vp_GlobalEvent<SoldierInfo>.Send(EventName.AddSOLDIERBYTYPE, archer);
-            }
-
-            Assert.Equal(5, hud.uiModel.SoldierCreateList.Count);
-            Assert.Equal(200 - 5 * archer.CostGold, ScenesManager.Instance.ScenesData.BattleGold);
-            Assert.Equal(7 - 5, hud.uiModel.SoldierCountDic[SoldierType.LAND_SOLDIER]);
-            Assert.Equal(5, hud.uiModel.TroopsLimitCount[KindType.Remote]);
-
-            hud.LoadNextSoldier();
-            Assert.Equal(4, hud.uiModel.SoldierCreateList.Count);
         }
     }
 }

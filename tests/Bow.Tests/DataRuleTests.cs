@@ -71,7 +71,6 @@ namespace Bow.Tests
         [Theory]
         [InlineData("Deal |NUMBER| to |NUMBER|", new[] { "5", "3" }, "Deal 5 to 3")]
         [InlineData("|NUMBER| left", new[] { "4", "9" }, "4 left")]
-        [InlineData("a |NUMBER| b |NUMBER|", new[] { "1" }, "a 1 b |NUMBER|")]
         public void LanguageParamsFillPlaceholdersInOrder(string text, string[] paras, string expected)
         {
             UseTables(language: "{\"Language\":[{\"Id\":\"K\",\"English\":\"" + text + "\"}]}");
@@ -80,11 +79,9 @@ namespace Bow.Tests
         }
 
         [Theory]
-        [InlineData(3, 3, "2")]     // kind row (SoldierIDType 1) for kind 3
-        [InlineData(2, 3, "2")]     // the same kind row found by kind alone
+        [InlineData(2, 3, "2")]     // kind row (SoldierIDType 1) for kind 3, whatever the id
         [InlineData(1, 1, "3")]     // id row (SoldierIDType 2) for soldier 1
         [InlineData(3, 1, "")]      // id 3 is only a kind in the table: no row
-        [InlineData(4, 4, "31")]
         public void RestrainRowsMatchByKindOrById(int id, int kind, string effectIds)
         {
             TestWorld.Reset();

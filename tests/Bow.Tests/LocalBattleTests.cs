@@ -33,9 +33,8 @@ namespace Bow.Tests
         /// </summary>
         private static void StartBattle()
         {
-            TestWorld.Reset();
-            StartUpTests.Start(newPlayer: true);
-            Assert.True(TestWorld.RunUntil(() => BattleScenes.Instance != null && Battle != null && Battle.IsShow, 20f));
+            ScreenTests.StartLocalBattle();
+            Assert.NotNull(BattleScenes.Instance);
         }
 
         private static GameObject Button(string view, int id)
@@ -90,15 +89,13 @@ namespace Bow.Tests
         [Fact]
         public void LocalBattleLoadsBothSidesAndTheHudWithTheNewbieViewInsteadOfTheSweep()
         {
-            TestWorld.Reset();
-            System.IO.StringWriter log = TestWorld.CaptureLog();
-            StartUpTests.Start(newPlayer: true);
-            Assert.True(TestWorld.RunUntil(() => BattleScenes.Instance != null && GameObject.Find("SkillBtnGrid") != null, 20f));
+            StartBattle();
+            Assert.True(TestWorld.RunUntil(() => GameObject.Find("SkillBtnGrid") != null, 20f));
             TestWorld.RunUntil(() => false, 4f);
 
             Assert.Equal("Battle1", Application.loadedLevelName);
             // A new player gets Lua's newbie view (not held here) and no opening sweep.
-            Assert.Contains("ShowNewbieView", log.ToString());
+            Assert.Contains("ShowNewbieView", ScreenTests.Log.ToString());
             Assert.Equal(0f, Util.AppConfig.GameCamera.position.x, 3);
             Assert.Null(GameObject.Find("StartGame"));
             Assert.Equal(DataManager.Instance.GetConfigDataByName<int>("NewPlayer_SelfBlood"), Castle(BattleCamp.Self).CastleInfo.Blood);

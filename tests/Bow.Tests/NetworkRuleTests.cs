@@ -2,12 +2,10 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
-using Bow.Event;
 using LuaFramework;
 using PublicData.SocketData;
 using PublicLibrary.EnumList;
 using ServerLibrary;
-using UnityEngine;
 using Xunit;
 
 namespace Bow.Tests
@@ -94,12 +92,7 @@ namespace Bow.Tests
             File.WriteAllText(Path.Combine(root, "bow", "lua", "SocketReceive.lua"),
                 "SocketReceive = {}\nfunction SocketReceive.OnRecvPacket(t, code, third, buffer) SocketReceive.Last = t .. ',' .. code .. ',' .. third .. ',' .. buffer end\n" +
                 "function SocketReceive.Get() return SocketReceive.Last end\n");
-            bool over = false;
-            new GameObject("UI_Root");
-            TestWorld.StartConfig(false);
-            vp_GlobalEvent.Register(EventName.DOWNLOAD_FILE_OVER, () => over = true);
-            AppFacade.Instance.StartUp();
-            Assert.True(TestWorld.RunUntil(() => over));
+            Assert.True(TestWorld.RunUntil(StartUpTests.Start(newPlayer: true)));
             LuaManager lua = AppFacade.Instance.GetManager<LuaManager>("LuaScriptMgr");
             lua.DoFile("SocketReceive");
             Loom.Initialize();
@@ -198,24 +191,7 @@ namespace Bow.Tests
                 File.WriteAllText(web + name, "new " + name);
             }
 
-            bool over = false;
-            bool oldMode = AppConst.UpdateMode;
-            string oldUrl = AppConst.WebUrl;
-            try
-            {
-                AppConst.UpdateMode = true;
-                AppConst.WebUrl = "file://" + web;
-                new GameObject("UI_Root");
-                TestWorld.StartConfig(false);
-                vp_GlobalEvent.Register(EventName.DOWNLOAD_FILE_OVER, () => over = true);
-                AppFacade.Instance.StartUp();
-                Assert.True(TestWorld.RunUntilReal(() => over));
-            }
-            finally
-            {
-                AppConst.UpdateMode = oldMode;
-                AppConst.WebUrl = oldUrl;
-            }
+            Assert.True(TestWorld.RunUntilReal(StartUpTests.Start(newPlayer: true, webUrl: "file://" + web)));
 
             Assert.False(File.Exists(data + "a.unity3d"));
             Assert.Equal(updates, File.Exists(data + "b.unity3d"));

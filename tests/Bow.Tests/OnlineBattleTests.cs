@@ -34,8 +34,6 @@ namespace Bow.Tests
             {
                 m_server.Stop();
             }
-            AppConst.SocketAddress = "127.0.0.1";
-            AppConst.SocketPort = 9000;
         }
 
         #region 帮助

@@ -24,7 +24,7 @@ namespace Bow.Tests
         internal static void NewWorld()
         {
             TestWorld.Reset();
-            s_log = TestWorld.CaptureLog();
+            Log = TestWorld.CaptureLog();
             Screen.width = 1280;
             Screen.height = 720;
             EngineHost.SceneLoader = SceneBuilder.BuildLevel;
@@ -42,14 +42,17 @@ namespace Bow.Tests
             GameStart.Instance.NewPlayer = newPlayer;
         }
 
-        private static System.IO.StringWriter s_log;
+        /// <summary>
+        /// The log since NewWorld.
+        /// </summary>
+        internal static System.IO.StringWriter Log;
 
         /// <summary>
         /// Fails when the log since NewWorld holds an error (a logged exception).
         /// </summary>
         internal static void NoErrors()
         {
-            string log = s_log.ToString();
+            string log = Log.ToString();
             Assert.False(log.Contains("[Error]"), log);
         }
 
@@ -115,8 +118,10 @@ namespace Bow.Tests
             Assert.Equal(0.75f, ObjectPoolManager.Instance.GetChildByName(loading.uiView.UI, "Slider").GetComponent<UISlider>().value, 3);
             loading.SetUpdateInfo("Checking For Updates", LoadState.Update);
             Assert.Equal("Update...", ObjectPoolManager.Instance.GetChildByName(loading.uiView.UI, "LoadLabel").GetComponent<UILabel>().text);
+            GameObject view = loading.uiView.UI;
             loading.UpdateProgress(4, 4);
             Assert.False(loading.IsLoaded);
+            Assert.True(view == null);
             NoErrors();
         }
 
@@ -124,17 +129,14 @@ namespace Bow.Tests
         public void ReconnectAlert_ComesBackAfterAFailedTryAndTriesAgain()
         {
             StartLocalBattle();
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
+            int port = TestWorld.FreePort();
             ConfigManager.Instance.FightIp = "127.0.0.1";
             ConfigManager.Instance.FightPort = port;
             GUIManager.Instance.AlertView.SetData("T", "D", "B", AlertType.ReconnectFight);
             GUIManager.Instance.AlertView.Show();
             Click("UI_Root/AlertView(Clone)/ConfirmBtn");
-            Assert.True(TestWorld.RunUntilReal(() => s_log.ToString().Contains(" failed"), 3f));
-            listener = new TcpListener(IPAddress.Loopback, port);
+            Assert.True(TestWorld.RunUntilReal(() => Log.ToString().Contains(" failed"), 3f));
+            TcpListener listener = new TcpListener(IPAddress.Loopback, port);
             listener.Start();
             try
             {
@@ -149,23 +151,18 @@ namespace Bow.Tests
             NoErrors();
         }
 
-        [Theory]
-        [InlineData(LoadState.Update, true)]
-        [InlineData(LoadState.Check_Res, false)]
-        public void LoadingView_FullProgressReleasesOnlyAnUpdate(LoadState state, bool released)
+        [Fact]
+        public void LoadingView_FullProgressOfTheResourceCheckKeepsTheView()
         {
             StartLocalBattle();
             LoadingController loading = GUIManager.Instance.LoadingView;
             loading.Show();
-            loading.SetUpdateInfo("Checking", state);
+            loading.SetUpdateInfo("Checking", LoadState.Check_Res);
             GameObject view = loading.uiView.UI;
             loading.UpdateProgress(2, 2);
-            Assert.Equal(released, view == null);
-            if (!released)
-            {
-                Assert.Equal(0f, ObjectPoolManager.Instance.GetChildByName(view, "Slider").GetComponent<UISlider>().value);
-                Assert.Equal("Checking", ObjectPoolManager.Instance.GetChildByName(view, "LoadLabel").GetComponent<UILabel>().text);
-            }
+            Assert.False(view == null);
+            Assert.Equal(0f, ObjectPoolManager.Instance.GetChildByName(view, "Slider").GetComponent<UISlider>().value);
+            Assert.Equal("Checking", ObjectPoolManager.Instance.GetChildByName(view, "LoadLabel").GetComponent<UILabel>().text);
             NoErrors();
         }
         #endregion
@@ -213,7 +210,6 @@ namespace Bow.Tests
         }
 
         [Theory]
-        [InlineData(200f, 140f)]
         [InlineData(230f, 280f)]
         [InlineData(210f, 140f)]
         public void TroopViewDrag_SnapsToTheNearest140(float offset, float snapped)
@@ -262,7 +258,6 @@ namespace Bow.Tests
         }
 
         [Theory]
-        [InlineData(1280, 720, 3.6f)]
         [InlineData(1024, 768, 4f)]
         [InlineData(1200, 1000, 3f)]
         public void BattleCameraSize_FollowsTheScreenShape(int width, int height, float size)

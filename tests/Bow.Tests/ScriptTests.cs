@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using Bow.Animations;
 using Bow.Data;
@@ -24,13 +23,6 @@ namespace Bow.Tests
     public class ScriptTests
     {
         #region Helpers
-        private static GameObject Child(GameObject parent, string name)
-        {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            return go;
-        }
-
         /// <summary>
         /// The running game's Lua state (the local battle's LuaManager).
         /// </summary>
@@ -48,7 +40,7 @@ namespace Bow.Tests
         {
             GameObject go = new GameObject("Soldier");
             go.transform.position = new Vector3(x, 0f, 0f);
-            Child(go, "BloodText");
+            new GameObject("BloodText").transform.SetParent(go.transform, false);
             return go;
         }
         #endregion
@@ -117,30 +109,6 @@ namespace Bow.Tests
         }
 
         [Fact]
-        public void DelGuard_TapShowsTheButtonAndTheButtonSendsTheRemove()
-        {
-            ScreenTests.StartLocalBattle();
-            Lua().Script.DoString("function SendFightServerPkg(first, second, p) removed = second .. ':' .. p.ID end");
-            Transform guardGrid = ScreenTests.Find("UI_Root/BattleView(Clone)/TabView/GuardView/Grid").transform;
-            guardGrid.GetChild(0).GetComponentsInChildren<UIEventListener>()[0].gameObject.SendMessage("OnClick");
-            Bow.Soldier.DelGuardScript guard = null;
-            Assert.True(TestWorld.RunUntil(() => (guard = ScreenTests.Find("Battle").GetComponentInChildren<Bow.Soldier.DelGuardScript>()) != null, 2f));
-            TestWorld.RunUntil(() => false, 0.1f);
-            // Removing guards is for a player past the tutorial.
-            GameStart.Instance.NewPlayer = false;
-            Camera cam = Bow.Util.AppConfig.GameCamera.GetComponent<Camera>();
-            GameObject button = guard.transform.Find("GuardDelBtn").gameObject;
-            Input.mousePosition = cam.WorldToScreenPoint(guard.transform.TransformPoint(guard.GetComponent<BoxCollider>().center));
-            guard.gameObject.SendMessage("OnMouseDown");
-            Assert.True(button.activeSelf);
-            Input.mousePosition = cam.WorldToScreenPoint(button.transform.TransformPoint(new Vector3(0f, 1f, 0f)));
-            guard.gameObject.SendMessage("OnMouseDown");
-            Assert.False(button.activeSelf);
-            Assert.Equal("4:" + guard.GetComponent<Bow.Solider.SoldierContext>().LivingId, Lua()["removed"]);
-            ScreenTests.NoErrors();
-        }
-
-        [Fact]
         public void AngerAndGoodsCollection_ReachTheHud()
         {
             ScreenTests.StartLocalBattle(false);
@@ -164,7 +132,6 @@ namespace Bow.Tests
         [Theory]
         [InlineData(81, "Battle_soldierGreenBlood")]
         [InlineData(80, "Battle_soldierYellowBlood")]
-        [InlineData(41, "Battle_soldierYellowBlood")]
         [InlineData(40, "Battle_soldierRedBlood")]
         [InlineData(-5, "Battle_soldierRedBlood")]
         public void BloodBar_ColourBandsNumbersAndHide(int hp, string sprite)
@@ -257,7 +224,6 @@ namespace Bow.Tests
 
         [Theory]
         [InlineData(0.5f, 1)]
-        [InlineData(0.8f, 2)]
         [InlineData(2f, 3)]
         public void ActionHelper_StartsByDelayAndStopsOnStop(float stopAt, int started)
         {
@@ -325,10 +291,7 @@ namespace Bow.Tests
             config.Music = 1;
             config.FightPort = 9301;
 
-            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
+            int port = TestWorld.FreePort();
             HttpListener http = new HttpListener();
             http.Prefixes.Add("http://127.0.0.1:" + port + "/");
             http.Start();

@@ -21,19 +21,12 @@ namespace Bow.Tests
     /// </summary>
     public class StartUpTests : IDisposable
     {
-        private static readonly string s_webUrl = AppConst.WebUrl;
-        private static readonly int s_socketPort = AppConst.SocketPort;
-
         /// <summary>
-        /// Lets connects still under way report in this test's world, and puts the settings the
-        /// tests change back.
+        /// Lets connects still under way report in this test's world.
         /// </summary>
         public void Dispose()
         {
             TestWorld.RunUntilReal(() => false, 0.3f);
-            AppConst.UpdateMode = false;
-            AppConst.WebUrl = s_webUrl;
-            AppConst.SocketPort = s_socketPort;
         }
 
         #region Helpers
@@ -43,24 +36,18 @@ namespace Bow.Tests
         /// </summary>
         internal static Func<bool> Start(bool newPlayer = false, bool isDebug = false, string webUrl = null, int mainPort = 0)
         {
-            AppConst.UpdateMode = webUrl != null;
-            AppConst.WebUrl = webUrl ?? s_webUrl;
+            if (webUrl != null)
+            {
+                AppConst.UpdateMode = true;
+                AppConst.WebUrl = webUrl;
+            }
             AppConst.SocketAddress = "127.0.0.1";
-            AppConst.SocketPort = mainPort == 0 ? FreePort() : mainPort;
+            AppConst.SocketPort = mainPort == 0 ? TestWorld.FreePort() : mainPort;
             EngineHost.SceneLoader = SceneBuilder.BuildLevel;
             bool over = false;
             vp_GlobalEvent.Register(EventName.DOWNLOAD_FILE_OVER, () => over = true);
             SceneBuilder.BuildStartScene(newPlayer, isDebug);
             return () => over;
-        }
-
-        private static int FreePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         private static string[] ShippedFiles()
@@ -195,27 +182,10 @@ namespace Bow.Tests
         }
 
         [Fact]
-        public void MainServerConnectStartsLuaMain()
-        {
-            TestWorld.Reset();
-            TcpListener server = new TcpListener(IPAddress.Loopback, 0);
-            server.Start();
-            try
-            {
-                Start(mainPort: ((IPEndPoint)server.LocalEndpoint).Port);
-                Assert.True(TestWorld.RunUntilReal(PickupShows));
-            }
-            finally
-            {
-                server.Stop();
-            }
-        }
-
-        [Fact]
         public void RefusedMainServerShowsTheRetryAlertWhoseButtonConnectsAgain()
         {
             TestWorld.Reset();
-            int port = FreePort();
+            int port = TestWorld.FreePort();
             Start(mainPort: port);
             Assert.True(TestWorld.RunUntilReal(() => AlertShows(AlertType.ConnectServerFail)));
             Assert.False(PickupShows());

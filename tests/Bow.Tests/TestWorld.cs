@@ -11,13 +11,23 @@ namespace Bow.Tests
     /// </summary>
     internal static class TestWorld
     {
+        private static readonly string s_webUrl = LuaFramework.AppConst.WebUrl;
+        private static readonly string s_logUrl = LuaFramework.AppConst.LogUrl;
+        private static readonly string s_socketAddress = LuaFramework.AppConst.SocketAddress;
+        private static readonly int s_socketPort = LuaFramework.AppConst.SocketPort;
+
         /// <summary>
-        /// Destroys every object, clears the singletons and global events, and points the data
-        /// path at a new temp folder. Returns that folder.
+        /// Destroys every object, clears the singletons and global events, puts the settings back,
+        /// and points the data path at a new temp folder. Returns that folder.
         /// </summary>
         public static string Reset()
         {
             EngineHost.Reset();
+            LuaFramework.AppConst.UpdateMode = false;
+            LuaFramework.AppConst.WebUrl = s_webUrl;
+            LuaFramework.AppConst.LogUrl = s_logUrl;
+            LuaFramework.AppConst.SocketAddress = s_socketAddress;
+            LuaFramework.AppConst.SocketPort = s_socketPort;
             vp_GlobalEventInternal.Callbacks.Clear();
             // Main-thread actions queued by an earlier test's sockets must not run in this one.
             ((System.Collections.IList)typeof(Loom).GetField("m_actions", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
@@ -80,6 +90,18 @@ namespace Bow.Tests
             StringWriter log = new StringWriter();
             Console.SetOut(TextWriter.Synchronized(log));
             return log;
+        }
+
+        /// <summary>
+        /// A loopback port that is free now.
+        /// </summary>
+        public static int FreePort()
+        {
+            System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
 
         /// <summary>
