@@ -210,8 +210,8 @@ namespace Bow.Tests
         }
 
         [Theory]
-        [InlineData(230f, 280f)]
-        [InlineData(210f, 140f)]
+        [InlineData(-230f, -280f)]
+        [InlineData(-210f, -140f)]
         public void TroopViewDrag_SnapsToTheNearest140(float offset, float snapped)
         {
             StartLocalBattle();

@@ -263,6 +263,7 @@ namespace Bow.UI
                 // multiple of 140 after a drag. Integer division and remainder truncate toward
                 // zero and keep the sign of x. For positive offsets 200 gives x = 1 and num = 60,
                 // which snaps back to 140, while 230 gives num = 90, which snaps forward to 280.
+                // The far step goes the remainder's way, so -230 snaps to -280.
                 if ((int)m_troopView.transform.localPosition.x % 140 != 0)
                 {
                     int x = (int)m_troopView.transform.localPosition.x / 140;
@@ -278,7 +279,7 @@ namespace Bow.UI
                     }
                     else
                     {
-                        SpringPanel.Begin(m_currentPanel.gameObject, new Vector3(140 * (x + 1), m_currentPanel.transform.localPosition.y
+                        SpringPanel.Begin(m_currentPanel.gameObject, new Vector3(140 * (x + Math.Sign(num)), m_currentPanel.transform.localPosition.y
                             , m_currentPanel.transform.localPosition.z), 13f);
                         m_currentPanel.onFinished += this.OnMovePanelFinished;
                     }
@@ -308,7 +309,7 @@ namespace Bow.UI
                     }
                     else
                     {
-                        SpringPanel.Begin(m_currentPanel.gameObject, new Vector3(140 * (x + 1), m_currentPanel.transform.localPosition.y
+                        SpringPanel.Begin(m_currentPanel.gameObject, new Vector3(140 * (x + Math.Sign(num)), m_currentPanel.transform.localPosition.y
                             , m_currentPanel.transform.localPosition.z), 13f);
                         m_currentPanel.onFinished += this.OnMovePanelFinished;
                     }
@@ -335,7 +336,7 @@ namespace Bow.UI
                     }
                     else
                     {
-                        SpringPanel.Begin(m_currentPanel.gameObject, new Vector3(140 * (x + 1), m_currentPanel.transform.localPosition.y
+                        SpringPanel.Begin(m_currentPanel.gameObject, new Vector3(140 * (x + Math.Sign(num)), m_currentPanel.transform.localPosition.y
                             , m_currentPanel.transform.localPosition.z), 13f);
                         m_currentPanel.onFinished += this.OnMovePanelFinished;
                     }
