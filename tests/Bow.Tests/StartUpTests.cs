@@ -167,6 +167,10 @@ namespace Bow.Tests
             Assert.True(TestWorld.RunUntilReal(() => AlertShows(AlertType.GoToShopUpdateAPP)));
             Assert.False(Directory.Exists(LuaFramework.Util.DataPath));
             Assert.False(over());
+            StringWriter log = TestWorld.CaptureLog();
+            ClickAlertButton();
+            Assert.Contains("AndroidJavaObject.Call launchAppDetail", log.ToString());
+            Assert.DoesNotContain("[Error]", log.ToString());
         }
 
         [Fact]
