@@ -366,8 +366,6 @@ public class MainCameraScale : MonoBehaviour
 			this.newPosition2 = Input.GetTouch(1).position;
 		}
 		this.HandleMouseInput();
-		// Mouse and wheel input (desktop).
-		this.HandlePCInput();
 		if (this.isCameraScale && !LuaToCSFunction.IsEnterMainValue())
 		{
 			this.ModifyCameraSize();

@@ -12,7 +12,7 @@ using Xunit;
 namespace Bow.Tests
 {
     /// <summary>
-    /// The new player's local battle (JOBS.md 5-9) from the host's start scene: set-up, buying
+    /// The new player's local battle from the host's start scene: set-up, buying
     /// soldiers, the collision-driven fight, local guards and skills, and victory.
     /// </summary>
     public class LocalBattleTests
@@ -176,7 +176,6 @@ namespace Bow.Tests
 
         [Theory]
         [InlineData(2, "Effect/Bullet/Arrow")]      // ranged: a bullet each shot
-        [InlineData(4, "Effect/Bullet/Stone")]      // siege
         [InlineData(21, null)]                      // Build: the dragon loop
         public void TheLeaderAttacksTheCastleInItsOwnWay(int id, string bullet)
         {

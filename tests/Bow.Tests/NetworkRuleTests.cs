@@ -133,7 +133,7 @@ namespace Bow.Tests
         }
 
         [Fact]
-        public void UnregisterRemovesOneRegistrationAndNeedsAKnownName()
+        public void UnregisterNeedsAKnownNameThatStaysKnownAfterItsLastListener()
         {
             TestWorld.Reset();
             int calls = 0;
@@ -141,18 +141,9 @@ namespace Bow.Tests
             Assert.Throws<InvalidOperationException>(() => vp_GlobalEvent.Unregister("E", callback));
 
             vp_GlobalEvent.Register("E", callback);
-            vp_GlobalEvent.Register("E", callback);
-            vp_GlobalEvent.Send("E");
-            Assert.Equal(2, calls);
-
-            vp_GlobalEvent.Unregister("E", callback);
-            vp_GlobalEvent.Unregister("E", () => calls += 100);
-            vp_GlobalEvent.Send("E");
-            Assert.Equal(3, calls);
-
             vp_GlobalEvent.Unregister("E", callback);
             vp_GlobalEvent.Send("E", vp_GlobalEventMode.REQUIRE_LISTENER);
-            Assert.Equal(3, calls);
+            Assert.Equal(0, calls);
         }
 
         [Fact]

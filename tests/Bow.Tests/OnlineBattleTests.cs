@@ -18,7 +18,7 @@ using Xunit;
 namespace Bow.Tests
 {
     /// <summary>
-    /// The online battle (jobs 10-17) against the battle server stand-in on a loopback port,
+    /// The online battle against the battle server stand-in on a loopback port,
     /// through the client's own path: requests go C# -> Lua SendFightServerPkg -> GameSocketOut ->
     /// BaseClient, answers and typed server lines go BaseClient -> SocketReceived -> Lua
     /// SocketReceive -> the handler.
@@ -133,7 +133,7 @@ namespace Bow.Tests
         }
         #endregion
 
-        #region 10 匹配
+        #region 匹配
         [Fact]
         public void PickUp_SendsTheRequest_CancelButtonClosesItAndTheFightConnection()
         {
@@ -164,7 +164,7 @@ namespace Bow.Tests
         }
         #endregion
 
-        #region 11 造兵
+        #region 造兵
         [Fact]
         public void BuyingASoldier_QueuesAndPays_ThenCreateSoldierSpawnsItWithTheServerStats()
         {
@@ -207,7 +207,7 @@ namespace Bow.Tests
         }
         #endregion
 
-        #region 12 守卫
+        #region 守卫
         [Fact]
         public void Guard_IsCreatedUpgradedAndRemovedWithItsGold()
         {
@@ -235,7 +235,7 @@ namespace Bow.Tests
         }
         #endregion
 
-        #region 13 技能
+        #region 技能
         [Theory]
         [InlineData(60, true)]
         [InlineData(30, false)]
@@ -256,7 +256,7 @@ namespace Bow.Tests
         }
         #endregion
 
-        #region 14 服务器驱动
+        #region 服务器驱动
         [Fact]
         public void ServerMessages_WalkStopAttackBuffAndKillTheSoldiers()
         {
@@ -291,7 +291,7 @@ namespace Bow.Tests
         }
         #endregion
 
-        #region 15 重连
+        #region 重连
         [Fact]
         public void ReconnectButton_ReconnectsAndReconnectInfoRebuildsWhatWasMissed()
         {
@@ -349,7 +349,7 @@ namespace Bow.Tests
         }
         #endregion
 
-        #region 16 结束
+        #region 结束
         [Theory]
         [InlineData(true, false, BattleCamp.Enemy)]
         [InlineData(false, false, BattleCamp.Self)]
@@ -410,7 +410,7 @@ namespace Bow.Tests
         }
         #endregion
 
-        #region 17 Lua
+        #region Lua
         [Theory]
         [InlineData(ClientType.Main, 7, 1001, 1001, -1)]
         [InlineData(ClientType.Build, 20, 3, 20, 3)]

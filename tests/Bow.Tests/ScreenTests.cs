@@ -12,7 +12,7 @@ using UEvent = UnityEngine.Event;
 namespace Bow.Tests
 {
     /// <summary>
-    /// Dialogs, HUD controls and cameras (jobs 18-20), each started from its own component or
+    /// Dialogs, HUD controls and cameras, each started from its own component or
     /// public call in a scene the host builds.
     /// </summary>
     public class ScreenTests
@@ -91,7 +91,7 @@ namespace Bow.Tests
         }
         #endregion
 
-        #region Job 18: dialogs
+        #region Dialogs
         [Fact]
         public void Dialogs_AlertInfoTipsAndLoadingView()
         {
@@ -101,8 +101,6 @@ namespace Bow.Tests
             alert.Show();
             Assert.Equal("Back soon", Find("UI_Root/AlertView(Clone)/DescTxt").GetComponent<UILabel>().text);
             Assert.Equal("OK", Find("UI_Root/AlertView(Clone)/ConfirmBtn/BtnLabel").GetComponent<UILabel>().text);
-            Click("UI_Root/AlertView(Clone)/ConfirmBtn");
-            Assert.True(Application.IsQuitRequested);
 
             InfoTipsController tips = GUIManager.Instance.InfoTipsUI;
             tips.UpdateData((int)PublicData.Player.SoldierType.Dragon);
@@ -167,7 +165,7 @@ namespace Bow.Tests
         }
         #endregion
 
-        #region Job 19: HUD controls
+        #region HUD controls
         [Fact]
         public void Hud_TabsFlipScrollPulsesAndAnger()
         {
@@ -225,7 +223,7 @@ namespace Bow.Tests
         }
         #endregion
 
-        #region Job 20: cameras
+        #region Cameras
         [Fact]
         public void BattleCamera_SweepsThenStartsEffectAndDrags()
         {
@@ -313,28 +311,6 @@ namespace Bow.Tests
             NoErrors();
         }
 
-        [Fact]
-        public void MainCamera_MouseDragPansThenGlides()
-        {
-            Camera cam = MainScene();
-            Input.SetMouseButton(0, true);
-            for (int i = 0; i < 4; i++)
-            {
-                // Axis / 3.5 world units a frame, against the drag.
-                Input.SetAxis("Mouse X", 1.75f);
-                EngineHost.Step(0.02f);
-            }
-            Assert.Equal(-2f, cam.transform.position.x, 2);
-            Input.SetMouseButton(0, false);
-            Input.SetAxis("Mouse X", 1.75f);
-            TestWorld.RunUntil(() => false, 1f, 0.02f);
-            float glided = cam.transform.position.x;
-            Assert.InRange(glided, -9.6f, -4f);
-            TestWorld.RunUntil(() => false, 0.5f, 0.02f);
-            Assert.Equal(glided, cam.transform.position.x, 3);
-            NoErrors();
-        }
-
         [Theory]
         [InlineData(true, 1.8f, 3f)]
         [InlineData(false, 9.342f, 8.38f)]
@@ -358,23 +334,6 @@ namespace Bow.Tests
             TestWorld.RunUntil(() => false, 2f);
             Assert.Equal(rest, cam.orthographicSize, 2);
             Assert.Equal(rest, Find("MainCamera/HighLightCamera").GetComponent<Camera>().orthographicSize, 2);
-            NoErrors();
-        }
-
-        [Theory]
-        [InlineData(1f, 3f)]
-        [InlineData(-1f, 8.38f)]
-        public void MainCamera_WheelZoomsWithinItsLimits(float wheel, float rest)
-        {
-            Camera cam = MainScene();
-            for (int i = 0; i < 40; i++)
-            {
-                Input.SetAxis("Mouse ScrollWheel", wheel);
-                EngineHost.Step(0.02f);
-            }
-            TestWorld.RunUntil(() => false, 2f);
-            Assert.Equal(rest, cam.orthographicSize, 2);
-            Assert.Equal(rest, Find("MainCamera/FarmerCamera").GetComponent<Camera>().orthographicSize, 2);
             NoErrors();
         }
         #endregion

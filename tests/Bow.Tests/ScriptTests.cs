@@ -17,8 +17,7 @@ using Xunit;
 namespace Bow.Tests
 {
     /// <summary>
-    /// Small scene scripts, animation sequences, the Lua panel call, settings and the event bus
-    /// (jobs 21-24 and the rest of issue 10).
+    /// Small scene scripts, animation sequences, the Lua panel call, settings and the event bus.
     /// </summary>
     public class ScriptTests
     {
@@ -45,7 +44,7 @@ namespace Bow.Tests
         }
         #endregion
 
-        #region Job 21: small scene scripts
+        #region Small scene scripts
         [Fact]
         public void SmallScripts_FarmerDebugAndEffectCleanup()
         {
@@ -193,7 +192,7 @@ namespace Bow.Tests
         }
         #endregion
 
-        #region Job 22: animation sequences
+        #region Animation sequences
         [Fact]
         public void ActionSequence_RunsEachStepOnOneClock()
         {

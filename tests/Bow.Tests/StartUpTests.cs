@@ -15,7 +15,7 @@ using Xunit;
 namespace Bow.Tests
 {
     /// <summary>
-    /// The start-up jobs (JOBS.md 1-4), each from the host's start scene: GameStart and the
+    /// Start-up, each step from the host's start scene: GameStart and the
     /// managers, first-run extraction, the hot update against a local WebUrl, and the main-server
     /// connect.
     /// </summary>

@@ -65,14 +65,7 @@ namespace UnityEngine
 
             RunPendingDestroys();
             if (s_PendingLevel != null) LoadPendingLevel();
-            Input.EndFrame();
             Compact();
-        }
-
-        /// <summary>Steps frames of deltaTime until seconds have passed.</summary>
-        public static void Run(float seconds, float deltaTime)
-        {
-            for (float t = 0; t < seconds - 1e-6f; t += deltaTime) Step(deltaTime);
         }
 
         /// <summary>Delivers the event to OnGUI in the next frame, with Event.current set.</summary>

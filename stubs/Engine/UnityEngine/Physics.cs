@@ -60,14 +60,6 @@ namespace UnityEngine
     public static class Physics
     {
         static readonly HashSet<(Collider, Collider)> s_Contacts = new HashSet<(Collider, Collider)>();
-        static readonly HashSet<(int, int)> s_IgnoredLayers = new HashSet<(int, int)>();
-
-        /// <summary>The layer collision matrix (a project setting in Unity, so the host sets it): pairs of these layers make no contacts.</summary>
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-        {
-            if (ignore) { s_IgnoredLayers.Add((layer1, layer2)); s_IgnoredLayers.Add((layer2, layer1)); }
-            else { s_IgnoredLayers.Remove((layer1, layer2)); s_IgnoredLayers.Remove((layer2, layer1)); }
-        }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo) => Raycast(ray, out hitInfo, Mathf.Infinity, -1);
 
@@ -144,7 +136,7 @@ namespace UnityEngine
                 for (int j = i + 1; j < cols.Count; j++)
                 {
                     Transform ti = cols[i].transform, tj = cols[j].transform;
-                    if (ti.IsChildOf(tj) || tj.IsChildOf(ti) || s_IgnoredLayers.Contains((cols[i].gameObject.layer, cols[j].gameObject.layer))) continue;
+                    if (ti.IsChildOf(tj) || tj.IsChildOf(ti)) continue;
                     if (OverlapXY(boxes[i].Item1, boxes[i].Item2, boxes[j].Item1, boxes[j].Item2)) now.Add((cols[i], cols[j]));
                 }
             List<(Collider, Collider)> ended = new List<(Collider, Collider)>();
