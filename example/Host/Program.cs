@@ -18,7 +18,8 @@ namespace Host
     {
         private const string Usage = "Host [--data DIR] [--content DIR] [--new-player] [--debug] [--update URL]"
             + " [--main HOST:PORT] [--fight HOST:PORT (default: the main one)] [--seconds N]\n"
-            + "stdin: click <path> (sends OnClick to the object at that path, e.g. TroopView/Grid/SoldierCreateBtn(Clone)_1), quit";
+            + "stdin: click <path> (sends OnClick to the object at that path, e.g. TroopView/Grid/SoldierCreateBtn(Clone)_1),"
+            + " tap <path> (presses the pointer on a battle object, e.g. a guard's GuardDelBtn), quit";
 
         /// <summary>
         /// Runs the game until the given seconds pass or it quits.
@@ -102,20 +103,59 @@ namespace Host
             }
             else if (command.StartsWith("click "))
             {
-                string path = command.Substring(6).Trim();
-                GameObject go = GameObject.Find(path);
-                if (go == null)
-                {
-                    Debug.Log("Host: no object " + path);
-                }
-                else
+                GameObject go = Find(command.Substring(6));
+                // As NGUI does, a click reaches no object whose collider is turned off.
+                Collider box = go?.GetComponent<Collider>();
+                if (go != null && (box == null || box.enabled))
                 {
                     go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+                }
+            }
+            else if (command.StartsWith("tap "))
+            {
+                GameObject go = Find(command.Substring(4));
+                if (go != null)
+                {
+                    Tap(go);
                 }
             }
             else if (command.Length > 0)
             {
                 Debug.Log("Host: " + Usage);
+            }
+        }
+
+        /// <summary>
+        /// The object at the path, or null with a line in the log.
+        /// </summary>
+        private static GameObject Find(string path)
+        {
+            GameObject go = GameObject.Find(path.Trim());
+            if (go == null)
+            {
+                Debug.Log("Host: no object " + path.Trim());
+            }
+            return go;
+        }
+
+        /// <summary>
+        /// Unity's pointer pressed on a battle object: the pointer stands where the game camera
+        /// shows the object's box, and OnMouseDown goes to the object and, for a child collider
+        /// such as a guard's remove button, to the soldier whose body holds it.
+        /// </summary>
+        private static void Tap(GameObject go)
+        {
+            BoxCollider box = go.GetComponent<BoxCollider>();
+            Vector3 at = box != null ? go.transform.TransformPoint(box.center) : go.transform.position;
+            Input.mousePosition = Bow.Util.AppConfig.GameCamera.camera.WorldToScreenPoint(at);
+            go.SendMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
+            for (Transform t = go.transform.parent; t != null; t = t.parent)
+            {
+                if (t.GetComponent<Bow.Solider.SoldierContext>() != null)
+                {
+                    t.gameObject.SendMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
+                    break;
+                }
             }
         }
 

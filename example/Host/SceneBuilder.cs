@@ -96,7 +96,8 @@ namespace Host
 
         /// <summary>
         /// A castle at the origin, mirrored by its x scale (-1 for the left, own castle); its wall
-        /// box lies just past the soldiers' spawn x, where the attack state expects it.
+        /// box lies just past the soldiers' spawn x, where the attack state expects it. Its guard
+        /// slots carry the lock script.
         /// </summary>
         private static void BuildCastle(string name, Transform parent, float side)
         {
@@ -128,6 +129,10 @@ namespace Host
             foreach (Transform state in castle.transform.Find("BeAttacked"))
             {
                 state.gameObject.SetActive(false);
+            }
+            foreach (Transform slot in castle.transform.Find("GuardLock"))
+            {
+                slot.gameObject.AddComponent<GuardLockScript>();
             }
             castle.AddComponent<BattleCastleScript>();
         }
