@@ -42,6 +42,10 @@ namespace Bow.Tests
             new GameObject("BloodText").transform.SetParent(go.transform, false);
             return go;
         }
+        private static GameObject Bar(BloodScript blood)
+        {
+            return ((UIProgressBar)typeof(BloodScript).GetField("m_blood", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(blood)).gameObject;
+        }
         #endregion
 
         #region Small scene scripts
@@ -101,7 +105,6 @@ namespace Bow.Tests
             // The local battle opens all three guard slots; a battle with fewer shows a lock.
             GameObject slot = ScreenTests.Find("Battle/CastleSelf").transform.Find("GuardLock/GuardLock3").gameObject;
             slot.SetActive(true);
-            slot.AddComponent<GuardLockScript>();
             slot.SendMessage("OnMouseDown");
             Assert.Equal("Error40", Lua()["lockAlert"]);
             ScreenTests.NoErrors();
@@ -138,7 +141,7 @@ namespace Bow.Tests
             ScreenTests.StartLocalBattle();
             BloodScript blood = Soldier(0f).AddComponent<BloodScript>();
             blood.InitBloodInfo(1, (int)SoldierType.Common, KindType.Infantry);
-            GameObject bar = ((UIProgressBar)typeof(BloodScript).GetField("m_blood", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(blood)).gameObject;
+            GameObject bar = Bar(blood);
             blood.UpdateBlood(hp, 100);
             Assert.Equal(sprite, bar.transform.Find("BloodIcon").GetComponent<UISprite>().spriteName);
             blood.CreateUILabel(25, 0);
@@ -150,6 +153,18 @@ namespace Bow.Tests
             Assert.True(bar.activeSelf);
             Assert.True(TestWorld.RunUntil(() => !bar.activeSelf, 2f));
             ScreenTests.NoErrors();
+        }
+
+        [Theory]
+        [InlineData(SoldierType.Common, true)]
+        [InlineData(SoldierType.Guard, false)]
+        public void BloodBar_APressShowsItExceptOnAGuard(SoldierType type, bool shows)
+        {
+            ScreenTests.StartLocalBattle();
+            BloodScript blood = Soldier(0f).AddComponent<BloodScript>();
+            blood.InitBloodInfo(1, (int)type, KindType.Infantry);
+            blood.gameObject.SendMessage("OnMouseDown");
+            Assert.Equal(shows, Bar(blood).activeSelf);
         }
 
         [Fact]
