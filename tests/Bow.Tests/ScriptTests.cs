@@ -217,9 +217,12 @@ namespace Bow.Tests
             GameObject ball = new GameObject("Ball");
             List<string> done = new List<string>();
             ActionHelper helper = new ActionHelper();
+            GameObject rock = new GameObject("Rock");
             Hashtable flight = new Hashtable { { "startPoint", Vector3.zero }, { "endPoint", new Vector3(4f, 0f, 0f) }, { "duration", 1f } };
+            Hashtable spin = new Hashtable(flight) { { "spinning", true }, { "resetRotation", true } };
             helper.Add(new AvatarAction(AvatarActionType.RunArrowMoveBy, flight, 1f, 0f, arrow, () => done.Add("arrow")));
             helper.Add(new AvatarAction(AvatarActionType.GravityMoveBy, flight, 1f, 0.5f, stone, () => done.Add("stone")));
+            helper.Add(new AvatarAction(AvatarActionType.GravityMoveBy, spin, 1f, 0f, rock, () => done.Add("rock")));
             helper.Add(new AvatarAction(AvatarActionType.CurveMoveBy, flight, 1f, 0f, ball, () => done.Add("ball")));
             helper.Add(new AvatarAction(AvatarActionType.Callback, new Hashtable(), 0f, 0.3f, null, () => done.Add("call")));
             helper.Run();
@@ -228,10 +231,14 @@ namespace Bow.Tests
             // Half way the arrow is over the middle, 4.25 up (g = -34).
             Assert.InRange(arrow.transform.localPosition.x, 1.6f, 2.4f);
             Assert.InRange(arrow.transform.localPosition.y, 3.5f, 4.3f);
-            Assert.True(TestWorld.RunUntil(() => done.Count == 4, 2f));
+            // The rock spins in flight and is set straight when it lands; the stone never turns.
+            Assert.NotEqual(Quaternion.identity, rock.transform.localRotation);
+            Assert.True(TestWorld.RunUntil(() => done.Count == 5, 2f));
             Assert.Equal("call", done[0]);
-            Assert.Equal("stone", done[3]);
+            Assert.Equal("stone", done[4]);
             Assert.Equal(new Vector3(4f, 0f, 0f), stone.transform.localPosition);
+            Assert.Equal(Quaternion.identity, stone.transform.localRotation);
+            Assert.Equal(Quaternion.identity, rock.transform.localRotation);
             Assert.Equal(new Vector3(4f, 0f, 0f), ball.transform.localPosition);
             ScreenTests.NoErrors();
         }
@@ -260,18 +267,23 @@ namespace Bow.Tests
         }
 
         [Fact]
-        public void PlayAnimation_ReturnsTheEffectAfterItsTime()
+        public void PlayAnimation_ReturnsTheEffectAfterItsTimeAndCallsItsOwnCallback()
         {
             ScreenTests.NewWorld();
             new GameObject("EffectRoot");
-            bool over = false;
-            GameObject effect = AnimationManager.Instance.PlayAnimation(AnimationType.Particle, PrefabsName.GuardUp, 1f, () => over = true);
+            int first = 0, second = 0;
+            GameObject effect = AnimationManager.Instance.PlayAnimation(AnimationType.Particle, PrefabsName.GuardUp, 1f, () => first++);
             Assert.Equal("EffectRoot", effect.transform.parent.name);
-            TestWorld.RunUntil(() => false, 0.9f);
+            TestWorld.RunUntil(() => false, 0.5f);
+            AnimationManager.Instance.PlayAnimation(AnimationType.Particle, PrefabsName.GuardUp, 1f, () => second++);
+            TestWorld.RunUntil(() => false, 0.4f);
             Assert.True(effect.activeSelf);
             Assert.True(TestWorld.RunUntil(() => !effect.activeSelf, 0.2f));
-            Assert.True(over);
+            Assert.Equal((1, 0), (first, second));
             Assert.Same(effect, ObjectPoolManager.Instance.LoadObjectByName(PrefabsName.GuardUp, null));
+            Assert.True(TestWorld.RunUntil(() => second > 0, 0.6f));
+            TestWorld.RunUntil(() => false, 0.5f);
+            Assert.Equal((1, 1), (first, second));
             ScreenTests.NoErrors();
         }
         #endregion

@@ -11,9 +11,8 @@ namespace Bow.Animations
     {
         public delegate void AnimationOverCallback();
         /// <summary>
-        /// Holds a single callback. Each PlayAnimation call replaces it, and it is read only when
-        /// the delay ends, so an earlier animation's timer calls the latest callback, or none if
-        /// null was passed last.
+        /// The callback of the latest PlayAnimation call; each animation's timer calls the one
+        /// passed with it.
         /// </summary>
         AnimationOverCallback m_callback ;
 
@@ -48,7 +47,7 @@ namespace Bow.Animations
 
             animation = GetAnimation(name, parent);
 
-            Task task = new Task(RunAnimationTask(delTime, animation), true);
+            Task task = new Task(RunAnimationTask(delTime, animation, callback), true);
             return animation;
         }
 
@@ -68,14 +67,14 @@ namespace Bow.Animations
         }
 
          
-        IEnumerator RunAnimationTask(float delTime, GameObject animation)
+        IEnumerator RunAnimationTask(float delTime, GameObject animation, AnimationOverCallback callback)
         {
             yield return new WaitForSeconds(delTime);
             ObjectPoolManager.Instance.PoolDestroy(animation, false);
             animation = null;
-            if (m_callback != null)
+            if (callback != null)
             {
-                m_callback();
+                callback();
             }
         }
 

@@ -242,8 +242,12 @@ namespace Bow.Animations
                 currentPosition = initialSpeed*timer.CurrentTime + 0.5f*gravitySpeed*timer.CurrentTime*timer.CurrentTime +
                                   startPoint;
                 el.gameObject.transform.localPosition = currentPosition;
-                // Turns 10 degrees every frame, so the spin rate depends on frame rate.
-                el.gameObject.transform.Rotate(0, 0, spinningSpeed);
+                // With spinning on, turns 10 degrees every frame, so the spin rate depends on
+                // frame rate.
+                if (spinning)
+                {
+                    el.gameObject.transform.Rotate(0, 0, spinningSpeed);
+                }
 
                 yield return null;
             }
@@ -258,7 +262,7 @@ namespace Bow.Animations
             }
             if (resetFlag)
             {
-                el.gameObject.transform.localRotation = new Quaternion(0, 0, 0, 0);
+                el.gameObject.transform.localRotation = Quaternion.identity;
             }
 
             func();
