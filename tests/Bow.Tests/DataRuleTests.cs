@@ -130,6 +130,8 @@ namespace Bow.Tests
             info.AttackEffectPos = "0";
             Assert.Equal(new Vector3(1.5f, 0.8f, -0.2f), info.AttackPos);
             Assert.Throws<IndexOutOfRangeException>(() => info.AttackEffectPos = "1,2");
+            // A soldier without the column copies with no attack point.
+            Assert.Equal(Vector3.zero, new SoldierInfo(new SoldierInfo()).AttackPos);
         }
 
         private static FightPlayerInfo Player(long id, int team, string name)

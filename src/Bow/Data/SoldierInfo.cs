@@ -54,8 +54,7 @@ namespace Bow.Data
             AttackSpeedStar = info.AttackSpeedStar;
             TroopsIconSmall = info.TroopsIconSmall;
             // This assignment goes through the setter, which parses the string again into
-            // AttackPos. If info.AttackEffectPos is null, the setter throws NullReferenceException
-            // and the copy fails.
+            // AttackPos. A null string, like "0", leaves AttackPos at zero.
             AttackEffectPos = info.AttackEffectPos;
             AttackEffect = info.AttackEffect;
             CostGold = info.CostGold;
@@ -231,14 +230,14 @@ namespace Bow.Data
                 // The raw string is stored before parsing, so it is kept even when the parsing
                 // below throws.
                 m_attackPos = value;
-                // "0" is the only value meaning no attack point. In that case AttackPos is left as
-                // it was (Vector3.zero on a new object), not reset. The test is an exact string
-                // match, so "0,0,0" is parsed instead and also gives the zero vector.
-                if (m_attackPos != "0")
+                // "0" or null means no attack point. In that case AttackPos is left as it was
+                // (Vector3.zero on a new object), not reset. The test is an exact string match,
+                // so "0,0,0" is parsed instead and also gives the zero vector.
+                if (m_attackPos != null && m_attackPos != "0")
                 {
                     // Expects "x,y,z" in hundredths, so "150,80,-20" gives (1.5, 0.8, -0.2). Fewer
                     // than three parts throws IndexOutOfRangeException, and parts past the third
-                    // are ignored. A null value reaches Split and throws NullReferenceException.
+                    // are ignored.
                     string[] str = value.Split(',');
                     // float.Parse uses the current culture and throws FormatException on a
                     // non-number, leaving AttackPos unchanged.
