@@ -270,6 +270,11 @@ namespace Bow.Tests
             Line("3 2 {'LivingId':50,'Speed':0,'OffX':2,'WalkFlag':2}");
             Assert.Equal(SoldierAction.Idle, Soldier(50).CurrentAction);
 
+            Line("3 1 {'Type':1,'Id':3,'Team':2,'LivingId':51,'Attack':50,'Defence':15,'Blood':450}");
+            Line("3 3 {'LivingID':40,'Place':6,'HitIdList':[{'LivingID':50,'Place':7},{'LivingID':51,'Place':7}]}");
+            Assert.Equal(new[] { Soldier(50), Soldier(51) }, Soldier(40).EnemyList);
+            Line("3 3 {'LivingID':40,'Place':6,'HitIdList':[{'LivingID':99,'Place':7}]}");
+            Assert.Empty(Soldier(40).EnemyList);
             Line("3 3 {'LivingID':40,'Place':6,'HitIdList':[{'LivingID':50,'Place':7}]}");
             Assert.Same(Soldier(50), Soldier(40).EnemyList.Single());
             Line("3 7 {'LivingID':50,'Team':1,'SoldierPlace':1,'IsHit':true}");

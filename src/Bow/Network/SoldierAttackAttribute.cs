@@ -62,15 +62,15 @@ namespace Bow.Network
                     soldier.SetSoldierToTargetPos((float)attackData.Place);
                 }
 
+                // Every listed target that exists becomes an enemy, and none of the earlier ones
+                // stays.
+                soldier.EnemyList.Clear();
                 for (int i = 0; i < attackData.HitIdList.Count; i++)
                 {
                     SoldierContext eSoldier = ScenesManager.Instance.ScenesData.
                         GetSoldierContextByLivingId(attackData.HitIdList[i].LivingID);
                     if (eSoldier != null)
                     {
-                        // The list is cleared on each hit that is found, so only the last target
-                        // that exists ends up as the enemy.
-                        soldier.EnemyList.Clear();
                         soldier.EnemyList.Add(eSoldier);
                     }
                     else
@@ -79,8 +79,7 @@ namespace Bow.Network
                     }
                 }
 
-                // Attack still runs when none of the targets were found, with whatever the enemy
-                // list then holds.
+                // Attack still runs when none of the targets were found, with an empty enemy list.
                 soldier.Attack();
             }
             else
