@@ -198,8 +198,8 @@ public class BattleCastleScript : MonoBehaviour, IEnemy
         }
         #endregion
 
-        //单人战役逻辑
-        if(ConfigManager.Instance.IsNewPlayer && m_currentHp <= 0)
+        //单人战役逻辑: only the hit that brings the castle down ends the battle.
+        if(ConfigManager.Instance.IsNewPlayer && m_currentHp <= 0 && m_currentHp + attack > 0)
         {
             SingleFightOver();
         }

@@ -220,7 +220,29 @@ namespace Bow.Tests
             Assert.True(t.Find("CastleState3").gameObject.activeSelf && t.Find("BeAttacked/State3").gameObject.activeSelf);
             Assert.Null(GameObject.Find("CastleAlert(Clone)"));
             Assert.Equal(SoldierAction.Cheer, enemy.CurrentAction);
+            // A late hit on the fallen castle does not end the battle again.
+            castle.Dot(enemy.Info.Attack);
             Assert.True(TestWorld.RunUntil(() => ResultShows(), 4f));
+            TestWorld.RunUntil(() => false, 0.5f);
+            Assert.Single(ScreenTests.Log.ToString().Split('\n'), l => l.Contains("Battle result: DEFEAT"));
+        }
+
+        [Fact]
+        public void ABulletFiredAgainWhileItsLastHitStillShowsStopsAtItsNewHit()
+        {
+            StartBattle();
+            Scripts.Data.BulletInfo info = DataManager.Instance.GetSoldierBulletInfoById(1);
+            Collider wall = new GameObject("Wall").AddComponent<BoxCollider>();
+            GameObject first = null;
+            for (int shot = 0; shot < 2; shot++)
+            {
+                GameObject arrow = ObjectPoolManager.Instance.LoadObjectByName(info.BulletName, Util.AppConfig.EffectRoot);
+                Assert.Same(first ?? arrow, arrow);
+                first = arrow;
+                arrow.GetComponent<Bow.Soldier.AttackBullet>().StartFire(info, 1, Vector3.zero, 5f, PublicData.Player.SoldierType.SR);
+                arrow.SendMessage("OnTriggerEnter", wall, SendMessageOptions.RequireReceiver);
+                Assert.True(TestWorld.RunUntil(() => !arrow.activeSelf, 0.3f));
+            }
         }
 
         [Fact]

@@ -44,6 +44,9 @@ namespace Bow.Soldier
             dTime = 0;
             m_direction = direction;
             m_info = bullet;
+            // An effect of the last flight may still be waiting to go back to the pool; this
+            // flight's hit must not wait for it.
+            m_beAttackEffect = null;
 
             m_initPos = m_info.FirePos;
             // FirePos is given for one facing; its x is mirrored by direction so the muzzle offset
@@ -113,7 +116,8 @@ namespace Bow.Soldier
 
         /// <summary>
         /// The null check on m_beAttackEffect makes repeated hits during the delay spawn only one
-        /// effect.
+        /// effect. Each coroutine releases the effect it made, even when the bullet has flown
+        /// again since.
         /// </summary>
         IEnumerator ShowBeAttackEffect(float delay)
         {
@@ -121,13 +125,13 @@ namespace Bow.Soldier
             if (m_beAttackEffect == null)
             {
                 StopMove();
-                m_beAttackEffect = LuaFramework.ObjectPoolManager.Instance.LoadObjectByName(m_info.BeAttackEffect, this.transform.parent, true);
+                GameObject effect = m_beAttackEffect = LuaFramework.ObjectPoolManager.Instance.LoadObjectByName(m_info.BeAttackEffect, this.transform.parent, true);
                 m_beAttackEffect.transform.position = this.transform.position;
                 // The bullet returns to the pool before the effect is released; the coroutine
                 // keeps running through Task after that.
                 LuaFramework.ObjectPoolManager.Instance.PoolDestroy(this.gameObject);
                 yield return new WaitForSeconds(1.0f);
-                LuaFramework.ObjectPoolManager.Instance.PoolDestroy(m_beAttackEffect);
+                LuaFramework.ObjectPoolManager.Instance.PoolDestroy(effect);
                 m_beAttackEffect = null;
                 m_enemyContext = null;
             }
