@@ -33,10 +33,11 @@ public class SetBattleCameraSize : MonoBehaviour
 		}
 		if (num3 < num2)
 		{
-			// Either way the size is divided by the ratio to 1.6. Example: aspect 2.0 gives 4 /
-			// 1.25 = 3.2.
+			// A narrower screen grows the size by the ratio to 1.6 and a wider one shrinks it, so
+			// the visible width stays that of 1.6:1. Example: aspect 1.2 gives 4 * 1.333 = 5.33,
+			// aspect 2.0 gives 4 / 1.25 = 3.2.
 			num = num2 / num3;
-			ca.orthographicSize /= num;
+			ca.orthographicSize *= num;
 			AppConfig.EffectCamera.GetComponent<Camera>().orthographicSize = ca.orthographicSize;
 		}
 		else

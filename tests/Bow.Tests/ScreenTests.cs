@@ -257,7 +257,7 @@ namespace Bow.Tests
 
         [Theory]
         [InlineData(1024, 768, 4f)]
-        [InlineData(1200, 1000, 3f)]
+        [InlineData(1200, 1000, 5.33f)]
         public void BattleCameraSize_FollowsTheScreenShape(int width, int height, float size)
         {
             NewWorld();
