@@ -96,10 +96,9 @@ public static class vp_GlobalEvent
 		List<vp_GlobalCallback> callbacks = (List<vp_GlobalCallback>)m_Callbacks[name];
 		if (callbacks != null)
 		{
-			// Callbacks run in registration order. Registering or unregistering this name from
-			// inside a callback changes the list during the loop, and the enumerator then throws
-			// InvalidOperationException.
-			foreach (vp_GlobalCallback callback in callbacks)
+			// Callbacks run in registration order, over a copy of the list: registering or
+			// unregistering this name from inside a callback takes effect from the next Send.
+			foreach (vp_GlobalCallback callback in callbacks.ToArray())
 			{
 				// An exception here skips the remaining callbacks.
 				callback();
@@ -204,7 +203,7 @@ public static class vp_GlobalEvent<T>
 		List<vp_GlobalCallback<T>> callbacks = (List<vp_GlobalCallback<T>>)m_Callbacks[name];
 		if (callbacks != null)
 		{
-			foreach (vp_GlobalCallback<T> callback in callbacks)
+			foreach (vp_GlobalCallback<T> callback in callbacks.ToArray())
 			{
 				callback(arg1);
 			}
@@ -308,7 +307,7 @@ public static class vp_GlobalEvent<T, U>
 		List<vp_GlobalCallback<T,U>> callbacks = (List<vp_GlobalCallback<T,U>>)m_Callbacks[name];
 		if (callbacks != null)
 		{
-			foreach (vp_GlobalCallback<T,U> callback in callbacks)
+			foreach (vp_GlobalCallback<T,U> callback in callbacks.ToArray())
 			{
 				callback(arg1, arg2);
 			}
@@ -416,7 +415,7 @@ public static class vp_GlobalEvent<T, U, V>
 		List<vp_GlobalCallback<T, U, V>> callbacks = (List<vp_GlobalCallback<T, U, V>>)m_Callbacks[name];
 		if (callbacks != null)
 		{
-			foreach (vp_GlobalCallback<T, U, V> callback in callbacks)
+			foreach (vp_GlobalCallback<T, U, V> callback in callbacks.ToArray())
 			{
 				callback(arg1, arg2, arg3);
 			}

@@ -176,7 +176,11 @@ namespace LuaFramework
 
             WWW versionWww = new WWW(versionUrl);
             yield return versionWww;
-            
+            if (versionWww.error != null)
+            {
+                OnUpdateFailed(string.Empty);
+                yield break;
+            }
             Dictionary<string, string> versionDic = UnityUtils.AnalyzeTxt(versionWww.text);
             if (versionDic.ContainsKey("serverstate") && versionDic["serverstate"].Trim() == "0")
             {
@@ -250,6 +254,11 @@ namespace LuaFramework
                     WWW download = new WWW(urlFile);
 
                     yield return download;
+                    if (download.error != null)
+                    {
+                        OnUpdateFailed(urlFile);
+                        yield break;
+                    }
                     File.WriteAllBytes(localFile, download.bytes);
 
                     string key = localFile.Replace(m_dataPath, string.Empty);

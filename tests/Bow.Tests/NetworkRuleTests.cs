@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
+using Bow.UI;
 using LuaFramework;
 using PublicData.SocketData;
 using PublicLibrary.EnumList;
@@ -147,6 +148,26 @@ namespace Bow.Tests
         }
 
         [Fact]
+        public void ACallbackMayUnregisterItselfAndRegisterAnotherWhileItRuns()
+        {
+            TestWorld.Reset();
+            string got = "";
+            vp_GlobalCallback<string> once = null;
+            once = s =>
+            {
+                got += "once";
+                vp_GlobalEvent<string>.Unregister("E", once);
+                vp_GlobalEvent<string>.Register("E", x => got += "new");
+            };
+            vp_GlobalEvent<string>.Register("E", once);
+            vp_GlobalEvent<string>.Register("E", s => got += s);
+            vp_GlobalEvent<string>.Send("E", "a");
+            Assert.Equal("oncea", got);
+            vp_GlobalEvent<string>.Send("E", "b");
+            Assert.Equal("onceabnew", got);
+        }
+
+        [Fact]
         public void ArgumentEventsRejectNullArgumentsAndAnotherArgumentType()
         {
             TestWorld.Reset();
@@ -161,28 +182,38 @@ namespace Bow.Tests
             Assert.Throws<InvalidCastException>(() => vp_GlobalEvent<int>.Register("E", i => { }));
         }
 
+        private const string LocalVersions = "appVersion|1.0.0\nhotUpdateVersion|1\nserverstate|1\n";
+        private const string RemoteFiles = "a.unity3d|111\nb.unity3d|999\nc.unity3d|333\nd.txt|444\n../evil.unity3d|555\n";
+
+        /// <summary>
+        /// A data folder at hot update version 1 listing a and b, and a web folder whose list changes
+        /// b and adds c, d.txt and a path outside; each listed file but the left-out ones is there.
+        /// Starts the game against it and gives the check that start-up is over.
+        /// </summary>
+        private static Func<bool> StartHotUpdate(string root, out string data, string remoteHotVersion, params string[] leftOut)
+        {
+            data = Path.Combine(root, "bow") + "/";
+            string web = Path.Combine(root, "web", "site") + "/";
+            Directory.CreateDirectory(data);
+            Directory.CreateDirectory(web);
+            File.WriteAllText(data + "versions.txt", LocalVersions);
+            File.WriteAllText(data + "files.txt", "a.unity3d|111\nb.unity3d|222\n");
+            File.WriteAllText(web + "versions.txt", LocalVersions.Replace("hotUpdateVersion|1", "hotUpdateVersion|" + remoteHotVersion));
+            File.WriteAllText(web + "files.txt", RemoteFiles);
+            foreach (string name in new[] { "a.unity3d", "b.unity3d", "c.unity3d", "d.txt", "../evil.unity3d" }.Except(leftOut))
+            {
+                File.WriteAllText(web + name, "new " + name);
+            }
+            return StartUpTests.Start(newPlayer: true, webUrl: "file://" + web);
+        }
+
         [Theory]
         [InlineData("2", true)]
         [InlineData("1", false)]
         public void HotUpdateDownloadsOnlyChangedBundlesInsideTheDataFolder(string remoteHotVersion, bool updates)
         {
             string root = TestWorld.Reset();
-            string data = Path.Combine(root, "bow") + "/";
-            string web = Path.Combine(root, "web", "site") + "/";
-            Directory.CreateDirectory(data);
-            Directory.CreateDirectory(web);
-            File.WriteAllText(data + "versions.txt", "appVersion|1.0.0\nhotUpdateVersion|1\nserverstate|1\n");
-            File.WriteAllText(data + "files.txt", "a.unity3d|111\nb.unity3d|222\n");
-            string remoteVersions = "appVersion|1.0.0\nhotUpdateVersion|" + remoteHotVersion + "\nserverstate|1\n";
-            string remoteFiles = "a.unity3d|111\nb.unity3d|999\nc.unity3d|333\nd.txt|444\n../evil.unity3d|555\n";
-            File.WriteAllText(web + "versions.txt", remoteVersions);
-            File.WriteAllText(web + "files.txt", remoteFiles);
-            foreach (string name in new[] { "a.unity3d", "b.unity3d", "c.unity3d", "d.txt", "../evil.unity3d" })
-            {
-                File.WriteAllText(web + name, "new " + name);
-            }
-
-            Assert.True(TestWorld.RunUntilReal(StartUpTests.Start(newPlayer: true, webUrl: "file://" + web)));
+            Assert.True(TestWorld.RunUntilReal(StartHotUpdate(root, out string data, remoteHotVersion)));
 
             Assert.False(File.Exists(data + "a.unity3d"));
             Assert.Equal(updates, File.Exists(data + "b.unity3d"));
@@ -192,9 +223,22 @@ namespace Bow.Tests
             if (updates)
             {
                 Assert.Equal("new c.unity3d", File.ReadAllText(data + "c.unity3d"));
-                Assert.Equal(remoteFiles, File.ReadAllText(data + "files.txt"));
-                Assert.Equal(remoteVersions, File.ReadAllText(data + "versions.txt"));
+                Assert.Equal(RemoteFiles, File.ReadAllText(data + "files.txt"));
+                Assert.Equal(LocalVersions.Replace("|1\ns", "|2\ns"), File.ReadAllText(data + "versions.txt"));
             }
+        }
+
+        [Fact]
+        public void AHotUpdateBundleThatFailsToDownloadIsNeitherWrittenNorRecorded()
+        {
+            Func<bool> over = StartHotUpdate(TestWorld.Reset(), out string data, "2", "c.unity3d");
+
+            Assert.True(TestWorld.RunUntilReal(() => GUIManager.Instance.LoadingView?.uiModel.LoadState == LoadState.Check_Res));
+            Assert.Equal("new b.unity3d", File.ReadAllText(data + "b.unity3d"));
+            Assert.False(File.Exists(data + "c.unity3d"));
+            Assert.DoesNotContain("c.unity3d", File.ReadAllText(data + "files.txt"));
+            Assert.Equal(LocalVersions, File.ReadAllText(data + "versions.txt"));
+            Assert.False(over());
         }
     }
 }
