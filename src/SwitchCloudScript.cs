@@ -4,6 +4,7 @@ using System.Collections;
 public class SwitchCloudScript : MonoBehaviour
 {
     private Animator m_animator;
+    private Task m_hideTask;
 
     // Use this for initialization
     void Start()
@@ -19,10 +20,15 @@ public class SwitchCloudScript : MonoBehaviour
         {
             // Opening hides the cloud after 1 s, which should be long enough for the open
             // animation.
-            Task task = new Task(HideCloudTask(tag), true);
+            m_hideTask = new Task(HideCloudTask(tag), true);
         }
         else
         {
+            // A hide still pending from an earlier Open must not uncover this one.
+            if (m_hideTask != null)
+            {
+                m_hideTask.Stop();
+            }
             gameObject.SetActive(true);
         }
         // Animator states must have the same names as the CloudTag values.

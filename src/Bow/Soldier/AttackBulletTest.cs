@@ -44,11 +44,12 @@ namespace Bow.Soldier
             m_direction = direction;
             m_info = bullet;
 
+            //使用数据工具箱内的方案时，夹角数据设置15度即可，力度根据战士距离攻击目标的距离为参数计算得到
+            // Measured from the start point that InitBulletInfo moves the bullet to.
+            m_power = Mathf.Abs(enemyPos.x - m_initPos.x) * m_modulus;
             InitBulletInfo();
             m_effect = this.transform.FindChild("Effect").gameObject;
             m_effect.SetActive(true);
-            //使用数据工具箱内的方案时，夹角数据设置15度即可，力度根据战士距离攻击目标的距离为参数计算得到
-            m_power = Mathf.Abs(enemyPos.x - this.transform.position.x) * m_modulus;
             m_bMove = true;
         }
 

@@ -76,8 +76,8 @@ namespace Bow.Solider
 
         /// <summary>
         /// Resets a pooled soldier for a new life: clears the death flag, restores full health from
-        /// info.Blood, returns any leftover attack effect to the pool, then picks the starting
-        /// state.
+        /// info.Blood, forgets the soldier behind and the targets, returns any leftover attack
+        /// effect to the pool, then picks the starting state.
         /// </summary>
         public void SetSoldierInfo(BattleCamp camp, SoldierInfo info, int livingId)
         {
@@ -86,6 +86,8 @@ namespace Bow.Solider
             m_livingId = livingId;
             m_info = info;
             m_currentHp = info.Blood;
+            m_backSoldier = null;
+            m_enemyList.Clear();
             
             if (m_attackParticle != null)
             {

@@ -230,7 +230,7 @@ namespace Bow.UI
             m_angerStarLight.gameObject.SetActive(false);
 
             m_angerAddLight = LuaFramework.ObjectPoolManager.Instance.LoadObjectByName(PrefabsName.AngerAddLight, m_skillIcon.transform, true);
-            m_angerStarLight.transform.localPosition = new Vector3(-9f, -7f, 0);
+            m_angerAddLight.transform.localPosition = new Vector3(-9f, -7f, 0);
             m_angerAddLight.GetComponent<RenderQueueModifier>().Target = m_skillIcon;
             m_angerAddLight.gameObject.SetActive(false);
 
@@ -1005,7 +1005,7 @@ namespace Bow.UI
                 {
                     TweenAlpha.Begin(m_selfInfo, duration, 0);
                     TweenAlpha.Begin(m_enemyInfo, duration, 0);
-                    TweenAlpha.Begin(m_totalTime.gameObject, 0.4f, 0);
+                    TweenAlpha.Begin(m_totalTime.gameObject, duration, 0);
                     TweenAlpha.Begin(m_skill, duration, 0);
                     TweenAlpha.Begin(m_tabBtn, duration, 0);
                     TweenAlpha.Begin(m_tabView, duration, 0);
