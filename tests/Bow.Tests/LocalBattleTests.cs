@@ -195,6 +195,11 @@ namespace Bow.Tests
             {
                 Assert.Equal("DragonFire", self.Info.AttackEffect);
                 Assert.NotNull(self.AttackParticle);
+                // One hit an attack pass: the loop does not pile up its handlers.
+                float pass = self.SoldierAnimation.GetAnimationByName("attack").Duration / self.SoldierAnimation.timeScale;
+                hp = castle.CurrentHp;
+                TestWorld.RunUntil(() => false, 4 * pass);
+                Assert.InRange(hp - castle.CurrentHp, 3 * self.Info.Attack, 5 * self.Info.Attack);
             }
         }
 
