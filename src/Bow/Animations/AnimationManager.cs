@@ -10,12 +10,6 @@ namespace Bow.Animations
     public class AnimationManager
     {
         public delegate void AnimationOverCallback();
-        /// <summary>
-        /// The callback of the latest PlayAnimation call; each animation's timer calls the one
-        /// passed with it.
-        /// </summary>
-        AnimationOverCallback m_callback ;
-
 
         Dictionary<string, GameObject> m_animationDic;
         static AnimationManager _instance;
@@ -32,7 +26,6 @@ namespace Bow.Animations
         {
             Transform parent = null;
             GameObject animation = null;
-            m_callback = callback ;
 
 
             // Types other than UI, UIParticle and Particle get a null parent.
