@@ -20,7 +20,7 @@ public class AngerEffectScript : MonoBehaviour
 
         Vector3 startPos = transform.localPosition - new Vector3(0, 100, 0);
         Vector3 targetPos = new Vector3(-530, -289, 0);
-        Task task1 = new Task(CreateGoodsTask(startPos, targetPos), true);
+        Task task = new Task(CreateGoodsTask(startPos, targetPos), true);
 
     }
 

@@ -33,18 +33,18 @@ public class BattleCameraMove : MonoBehaviour
 
 	private void SetCameraBorder(float screenWidth)
 	{
-		float num = 0f;
+		float playWidth = 0f;
 		if ((Screen.width == 2048 && Screen.height == 1536) || (Screen.width == 857 && Screen.height == 643))
 		{
-			num = 15.8f;
+			playWidth = 15.8f;
 		}
 		else
 		{
-			num = 14.8f;
+			playWidth = 14.8f;
 		}
 		// Half the slack between the play width and the visible width. Example: play width 14.8
 		// and visible half-width 5 give (14.8 - 5) / 2 = 4.9.
-		this.m_border = (num - screenWidth) / 2f;
+		this.m_border = (playWidth - screenWidth) / 2f;
 	}
 
 	private void OnGUI()
@@ -104,25 +104,25 @@ public class BattleCameraMove : MonoBehaviour
 	/// Only Adjustor is set here; the camera size itself is not changed. Example: aspect 1.333
 	/// against 1.6 gives 1.6 / 1.333 = 1.2.
 	/// </summary>
-	private void SetCameraSize(Camera ca)
+	private void SetCameraSize(Camera camera)
 	{
-		float num = 0f;
-		float num2 = 1.6f;
-		float num3 = (float)Screen.width / (float)Screen.height;
-		if (num3 < num2)
+		float adjustor = 0f;
+		float baseAspect = 1.6f;
+		float aspect = (float)Screen.width / Screen.height;
+		if (aspect < baseAspect)
 		{
-			num = num2 / num3;
-			this.Adjustor = num;
+			adjustor = baseAspect / aspect;
+			this.Adjustor = adjustor;
 		}
 		else
 		{
-			num = num3 / num2;
-			this.Adjustor = num;
+			adjustor = aspect / baseAspect;
+			this.Adjustor = adjustor;
 		}
 		if ((Screen.width == 2048 && Screen.height == 1536) || (Screen.width == 960 && Screen.height == 640) || (Screen.width == 1024 && Screen.height == 768) || (Screen.width == 2732 && Screen.height == 2048))
 		{
-			num = 1f;
-			this.Adjustor = num;
+			adjustor = 1f;
+			this.Adjustor = adjustor;
 		}
 	}
 
@@ -165,9 +165,9 @@ public class BattleCameraMove : MonoBehaviour
 		yield break;
 	}
 
-	internal void SetStartMoveFlag(bool flag)
+	internal void SetStartMoveFlag(bool allowDrag)
 	{
-		this.m_startMoveFlag = flag;
+		this.m_startMoveFlag = allowDrag;
 	}
 
 	private Vector3 m_targetPos;

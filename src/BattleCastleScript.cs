@@ -88,7 +88,7 @@ public class BattleCastleScript : MonoBehaviour, IEnemy
     // Use this for initialization
     void Start()
     {
-        m_attackAnimator = transform.GetComponent<Animator>() as Animator;
+        m_attackAnimator = transform.GetComponent<Animator>();
         // The alert is loaded hidden and is shown only for the player's own castle once health
         // falls to 30%.
         m_alert = ObjectPoolManager.Instance.LoadObjectByName(PrefabsName.CastleAlert, AppConfig.UIRoot, false);
@@ -139,7 +139,7 @@ public class BattleCastleScript : MonoBehaviour, IEnemy
 
         // This must be set before the first hit, because the hit effect is loaded once under this
         // name and then reused.
-        m_beAttackName = (m_info.MapId == 3) ? PrefabsName.CastleBeAttackName2 : PrefabsName.CastleBeAttackName1;
+        m_beAttackName = (m_info.MapId == (int)ScenesType.Battle3) ? PrefabsName.CastleBeAttackName2 : PrefabsName.CastleBeAttackName1;
     }
 
     public T GetObject<T>() where T : SoldierInfo, new()
@@ -217,11 +217,11 @@ public class BattleCastleScript : MonoBehaviour, IEnemy
         {
             // Created once and parented to the castle. Its x offset follows the castle's x scale,
             // so a scale of -1 puts the effect at x = -8.73.
-            GameObject obj = ObjectPoolManager.Instance.LoadObjectByName(m_beAttackName, transform, true);
-            obj.transform.localScale = Vector3.one;
-            obj.transform.position = new Vector3(transform.localScale.x * 8.73f, -2.13f, 0f);
-            m_beAttackEffect = obj.GetComponent<ParticleSystem>();
-            m_beAttackDust = obj.transform.FindChild("BeAttack_Dust");
+            GameObject effectObj = ObjectPoolManager.Instance.LoadObjectByName(m_beAttackName, transform, true);
+            effectObj.transform.localScale = Vector3.one;
+            effectObj.transform.position = new Vector3(transform.localScale.x * 8.73f, -2.13f, 0f);
+            m_beAttackEffect = effectObj.GetComponent<ParticleSystem>();
+            m_beAttackDust = effectObj.transform.FindChild("BeAttack_Dust");
         }
 
         SetDustRandomPos();
@@ -267,23 +267,23 @@ public class BattleCastleScript : MonoBehaviour, IEnemy
         ScenesManager.Instance.ScenesData.AddGoldNum(ScenesManager.Instance.ScenesData.BattleGold * -1);
         // The side whose castle fell goes idle and the other side cheers.
         bool isEnemyLose = m_info.Camp == BattleCamp.Enemy;
-        BattleCamp campAnim_Idle = isEnemyLose ? BattleCamp.Enemy : BattleCamp.Self;
-        List<SoldierContext> enemySoldierList = ScenesManager.Instance.ScenesData.GetSoldierContextByCamp(-1, campAnim_Idle);
-        if (enemySoldierList != null)
+        BattleCamp idleCamp = isEnemyLose ? BattleCamp.Enemy : BattleCamp.Self;
+        List<SoldierContext> idleSoldierList = ScenesManager.Instance.ScenesData.GetSoldierContextByCamp(-1, idleCamp);
+        if (idleSoldierList != null)
         {
-            for (int i = 0; i < enemySoldierList.Count; i++)
+            for (int i = 0; i < idleSoldierList.Count; i++)
             {
-                enemySoldierList[i].Idle();
+                idleSoldierList[i].Idle();
             }
         }
 
-        BattleCamp campAnim_Cheer = isEnemyLose ? BattleCamp.Self : BattleCamp.Enemy;
-        List<SoldierContext> selfSoldierList = ScenesManager.Instance.ScenesData.GetSoldierContextByCamp(-1, campAnim_Cheer);
-        if (selfSoldierList != null)
+        BattleCamp cheerCamp = isEnemyLose ? BattleCamp.Self : BattleCamp.Enemy;
+        List<SoldierContext> cheerSoldierList = ScenesManager.Instance.ScenesData.GetSoldierContextByCamp(-1, cheerCamp);
+        if (cheerSoldierList != null)
         {
-            for (int i = 0; i < selfSoldierList.Count; i++)
+            for (int i = 0; i < cheerSoldierList.Count; i++)
             {
-                selfSoldierList[i].Cheer();
+                cheerSoldierList[i].Cheer();
             }
         }
 

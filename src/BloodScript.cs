@@ -62,7 +62,7 @@ public class BloodScript : MonoBehaviour
         SetBloodActive(true);
         // Negative hp is clamped to zero; a totalHp of zero is not guarded.
         hp = hp < 0 ? 0 : hp;
-        float percentHp = (float)hp / (float)totalHp;
+        float percentHp = (float)hp / totalHp;
 
         // Above 80% is green, above 40% up to 80% is yellow, and 40% or less is red; e.g. 30/100
         // gives red.
@@ -92,19 +92,19 @@ public class BloodScript : MonoBehaviour
         }   
     }
 
-    internal void SetBloodActive(bool flag = false)
+    internal void SetBloodActive(bool active = false)
     {
         if (m_blood != null)
         {
-            if (flag)
+            if (active)
             {
                 m_showTime = 0;
             }
-            m_bloodActive = flag;
+            m_bloodActive = active;
             // The bar is moved to the anchor before showing, so it never shows for a frame at an
             // old spot.
             m_blood.transform.position = m_bloodPos.transform.position.WorldPosToNGUIPos();
-            m_blood.gameObject.SetActive(flag);
+            m_blood.gameObject.SetActive(active);
         }
     }
 

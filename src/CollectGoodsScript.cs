@@ -68,11 +68,11 @@ public class CollectGoodsScript : MonoBehaviour {
 
     }
 
-    IEnumerator GravityProcess(GameObject c, float flyTime, Vector3 targetPos)
+    IEnumerator GravityProcess(GameObject icon, float flyTime, Vector3 targetPos)
     {
-        TweenPosition.Begin(c, flyTime, targetPos);
+        TweenPosition.Begin(icon, flyTime, targetPos);
         yield return new WaitForSeconds(flyTime);
-        ObjectPoolManager.Instance.PoolDestroy(c, false);
+        ObjectPoolManager.Instance.PoolDestroy(icon, false);
 
         m_collectCount++;
 

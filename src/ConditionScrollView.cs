@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class ConditionScrollView : MonoBehaviour
 {
-    UIScrollView sc;
+    UIScrollView scrollView;
     float length;
     Vector3 startPos;
     Vector3 constraint = Vector3.zero;
@@ -14,13 +14,13 @@ public class ConditionScrollView : MonoBehaviour
     Vector2 size;
     void Start()
     {
-        sc = transform.GetComponent<UIScrollView>();
-        sc.onDragFinished += DragFinished;
-        sc.onMomentumMove += MomentumMove;
+        scrollView = transform.GetComponent<UIScrollView>();
+        scrollView.onDragFinished += DragFinished;
+        scrollView.onMomentumMove += MomentumMove;
         // Captured once in Start, so later changes to the panel's position are not reflected in
         // the spring-back target.
-        startPos = sc.gameObject.transform.localPosition;
-        size = sc.panel.GetViewSize();
+        startPos = scrollView.gameObject.transform.localPosition;
+        size = scrollView.panel.GetViewSize();
     }
     /// <summary>
     /// Nothing in this class calls this method, and it also logs every time it runs.
@@ -29,20 +29,20 @@ public class ConditionScrollView : MonoBehaviour
     {
         Debug.Log("StopMove");
         float left = offset.x + size.x;
-        if (sc.movement == UIScrollView.Movement.Horizontal)
+        if (scrollView.movement == UIScrollView.Movement.Horizontal)
         {
-            if (!sc.shouldMoveHorizontally)
+            if (!scrollView.shouldMoveHorizontally)
             {
                 offset = Vector3.zero;
-                SpringPanel.Begin(sc.gameObject, startPos, 13).strength = 8;
+                SpringPanel.Begin(scrollView.gameObject, startPos, 13).strength = 8;
             }
         }
-        else if (sc.movement == UIScrollView.Movement.Vertical)
+        else if (scrollView.movement == UIScrollView.Movement.Vertical)
         {
-            if (!sc.shouldMoveVertically)
+            if (!scrollView.shouldMoveVertically)
             {
                 offset = Vector3.zero;
-                SpringPanel.Begin(sc.gameObject, startPos, 13).strength = 8;
+                SpringPanel.Begin(scrollView.gameObject, startPos, 13).strength = 8;
             }
         }
     }
@@ -53,36 +53,36 @@ public class ConditionScrollView : MonoBehaviour
     void MomentumMove()
     {
         
-        if (sc.movement == UIScrollView.Movement.Horizontal)
+        if (scrollView.movement == UIScrollView.Movement.Horizontal)
         {
-            if (!sc.shouldMoveHorizontally)
+            if (!scrollView.shouldMoveHorizontally)
             {
-                SpringPanel.Begin(sc.gameObject, startPos, 13).strength = 8;
+                SpringPanel.Begin(scrollView.gameObject, startPos, 13).strength = 8;
             }
         }
-        else if (sc.movement == UIScrollView.Movement.Vertical)
+        else if (scrollView.movement == UIScrollView.Movement.Vertical)
         {
-            if (!sc.shouldMoveVertically)
+            if (!scrollView.shouldMoveVertically)
             {
-                SpringPanel.Begin(sc.gameObject, startPos, 13).strength = 8;
+                SpringPanel.Begin(scrollView.gameObject, startPos, 13).strength = 8;
             }
         }
     }
     void DragFinished()
     {
 
-        if (sc.movement == UIScrollView.Movement.Horizontal)
+        if (scrollView.movement == UIScrollView.Movement.Horizontal)
         {
-            if (!sc.shouldMoveHorizontally)
+            if (!scrollView.shouldMoveHorizontally)
             {
-                SpringPanel.Begin(sc.gameObject, startPos, 13).strength = 8;
+                SpringPanel.Begin(scrollView.gameObject, startPos, 13).strength = 8;
             }
         }
-        else if (sc.movement == UIScrollView.Movement.Vertical)
+        else if (scrollView.movement == UIScrollView.Movement.Vertical)
         {
-            if (!sc.shouldMoveVertically)
+            if (!scrollView.shouldMoveVertically)
             {
-                SpringPanel.Begin(sc.gameObject, startPos, 13).strength = 8;
+                SpringPanel.Begin(scrollView.gameObject, startPos, 13).strength = 8;
             }
         }
     }

@@ -66,19 +66,19 @@ public class MainCameraScale : MonoBehaviour
 			{
 				return;
 			}
-			Ray ray = UICamera.currentCamera.ScreenPointToRay(Input.mousePosition);
-			RaycastHit raycastHit;
-			if (Physics.Raycast(ray, out raycastHit) && raycastHit.collider.gameObject.transform.tag == "OperationBtn")
+			Ray buttonRay = UICamera.currentCamera.ScreenPointToRay(Input.mousePosition);
+			RaycastHit buttonHit;
+			if (Physics.Raycast(buttonRay, out buttonHit) && buttonHit.collider.gameObject.transform.tag == "OperationBtn")
 			{
 				return;
 			}
-			Ray ray2 = this.m_cam.ScreenPointToRay(Input.mousePosition);
-			RaycastHit raycastHit2;
-			if (Physics.Raycast(ray2, out raycastHit2))
+			Ray buildingRay = this.m_cam.ScreenPointToRay(Input.mousePosition);
+			RaycastHit buildingHit;
+			if (Physics.Raycast(buildingRay, out buildingHit))
 			{
 				// Assumes the hit collider has a parent; a press off any building resets building
 				// dragging in the Lua scene.
-				if (raycastHit2.collider.gameObject.transform.parent.tag != "Building")
+				if (buildingHit.collider.gameObject.transform.parent.tag != "Building")
 				{
 					Util.CallMethod("BuildingScene", "ResetDragingBuildingState", new object[0]);
 				}
@@ -122,8 +122,8 @@ public class MainCameraScale : MonoBehaviour
 		{
 			this.mouseEndTime = this.speedTime;
 			// Hold duration in seconds, measured on the speedTime clock.
-			this.value = this.mouseEndTime - this.startTime;
-			this.inertia = this.GetVector(this.value);
+			this.holdDuration = this.mouseEndTime - this.startTime;
+			this.inertia = this.GetVector(this.holdDuration);
 			this.first = Vector2.zero;
 			this.second = Vector2.zero;
 			this.isCameraMove = false;
@@ -169,26 +169,26 @@ public class MainCameraScale : MonoBehaviour
 		}
 		if (Input.GetMouseButton(0) && !ConfigManager.Instance.IsDragingModel)
 		{
-			float num = Input.GetAxis("Mouse X");
-			float num2 = Input.GetAxis("Mouse Y");
+			float mouseX = Input.GetAxis("Mouse X");
+			float mouseY = Input.GetAxis("Mouse Y");
 			// Mouse axis deltas are divided by 3.5 to get world units; this input is the editor/PC
 			// path.
-			Vector3 vector = base.transform.position - new Vector3(num / 3.5f, num2 / 3.5f, 0f);
-			vector = this.BorderMove(vector);
-			if (base.transform.position != vector)
+			Vector3 dragPos = base.transform.position - new Vector3(mouseX / 3.5f, mouseY / 3.5f, 0f);
+			dragPos = this.BorderMove(dragPos);
+			if (base.transform.position != dragPos)
 			{
-				base.transform.position = vector;
+				base.transform.position = dragPos;
 			}
 		}
 		if (Input.GetMouseButtonUp(0))
 		{
-			float num3 = Input.GetAxis("Mouse X");
-			float num4 = Input.GetAxis("Mouse Y");
-			this.inertiaSpeed = new Vector3(num3 / 3.5f, num4 / 3.5f, 0f);
+			float mouseX = Input.GetAxis("Mouse X");
+			float mouseY = Input.GetAxis("Mouse Y");
+			this.inertiaSpeed = new Vector3(mouseX / 3.5f, mouseY / 3.5f, 0f);
 		}
 		if (this.inertiaSpeed.x != 0f || this.inertiaSpeed.y != 0f)
 		{
-			Vector3 vector2 = base.transform.position - this.inertiaSpeed;
+			Vector3 glidePos = base.transform.position - this.inertiaSpeed;
 			if (Mathf.Abs(this.inertiaSpeed.y) > 0.2f || Mathf.Abs(this.inertiaSpeed.x) > 0.2f)
 			{
 				this.inertiaSpeed -= this.inertiaSpeed / 10f;
@@ -197,11 +197,11 @@ public class MainCameraScale : MonoBehaviour
 			{
 				this.inertiaSpeed = Vector3.zero;
 			}
-			vector2 = this.BorderMove(vector2);
+			glidePos = this.BorderMove(glidePos);
 			// A clamped result of exactly (0, 0) is not applied.
-			if (vector2.x != 0f || vector2.y != 0f)
+			if (glidePos.x != 0f || glidePos.y != 0f)
 			{
-				base.transform.position = vector2;
+				base.transform.position = glidePos;
 			}
 		}
 		if (Input.GetAxis("Mouse ScrollWheel") != 0f)
@@ -222,9 +222,9 @@ public class MainCameraScale : MonoBehaviour
 			}
 			else if (Input.GetAxis("Mouse ScrollWheel") < 0f)
 			{
-				float orthographicSize = this.m_cam.orthographicSize;
-				float orthographicSize2 = this.m_cam.orthographicSize + this.m_cam.orthographicSize * this.m_scaleSpeed;
-				this.m_cam.orthographicSize = orthographicSize2;
+				float oldSize = this.m_cam.orthographicSize;
+				float newSize = this.m_cam.orthographicSize + this.m_cam.orthographicSize * this.m_scaleSpeed;
+				this.m_cam.orthographicSize = newSize;
 				if (this.m_cam.orthographicSize >= this.DefaultMaxSize / this.adjustor)
 				{
 					this.m_cam.orthographicSize = this.DefaultMaxSize / this.adjustor;
@@ -235,8 +235,8 @@ public class MainCameraScale : MonoBehaviour
 				}
 				// Growth in half-height, with x scaled by the aspect ratio; BorderScale uses it to
 				// pull the camera back from an edge.
-				this.SizeDisX = (this.m_cam.orthographicSize - orthographicSize) * (this.StandardWidth / this.StandardHeight);
-				this.SizeDisY = (this.m_cam.orthographicSize - orthographicSize) * 1f;
+				this.SizeDisX = (this.m_cam.orthographicSize - oldSize) * (this.StandardWidth / this.StandardHeight);
+				this.SizeDisY = (this.m_cam.orthographicSize - oldSize) * 1f;
 				this.BorderScale(this.SizeDisX, this.SizeDisY);
 			}
 			this.m_effectCamera.orthographicSize = this.m_cam.orthographicSize;
@@ -247,21 +247,21 @@ public class MainCameraScale : MonoBehaviour
 		}
 	}
 
-	private Vector3 GetVector(float va)
+	private Vector3 GetVector(float holdTime)
 	{
 		this.moveDis = Mathf.Sqrt(this.moveInertia.x * this.moveInertia.x + this.moveInertia.y * this.moveInertia.y);
 		Vector3 result = Vector3.zero;
 		// Under 1 s the glide is 10 * (1 - t) times the drag, so quick flicks glide further; at 1
 		// s or more it is t times the drag.
-		if (va > 0f && va < 1f)
+		if (holdTime > 0f && holdTime < 1f)
 		{
-			result = this.inertia * (1f - va) * 10f;
+			result = this.inertia * (1f - holdTime) * 10f;
 		}
-		else if (va >= 1f)
+		else if (holdTime >= 1f)
 		{
-			result = this.inertia * va;
+			result = this.inertia * holdTime;
 		}
-		else if (va <= 0f)
+		else if (holdTime <= 0f)
 		{
 			result = Vector3.zero;
 		}
@@ -273,17 +273,17 @@ public class MainCameraScale : MonoBehaviour
 		// Recomputes adjustor and re-clamps the position whenever the screen resolution changes.
 		if (this.StandardWidth != (float)Screen.width || this.StandardHeight != (float)Screen.height)
 		{
-			float num = 1.6f;
-			float num2 = (float)Screen.width / (float)Screen.height;
+			float baseAspect = 1.6f;
+			float aspect = (float)Screen.width / Screen.height;
 			this.StandardWidth = (float)Screen.width;
 			this.StandardHeight = (float)Screen.height;
-			if (num2 >= num)
+			if (aspect >= baseAspect)
 			{
-				this.adjustor = num2 / num;
+				this.adjustor = aspect / baseAspect;
 			}
 			else
 			{
-				this.adjustor = num / num2;
+				this.adjustor = baseAspect / aspect;
 			}
 			this.SizeDisX = (this.m_cam.orthographicSize - this.ConstSize / this.adjustor) * (this.StandardWidth / this.StandardHeight);
 			this.SizeDisY = (this.m_cam.orthographicSize - this.ConstSize / this.adjustor) * 1f;
@@ -424,9 +424,9 @@ public class MainCameraScale : MonoBehaviour
 		}
 		else if (dir < 0)
 		{
-			float orthographicSize = this.m_cam.orthographicSize;
-			float orthographicSize2 = this.m_cam.orthographicSize + this.m_cam.orthographicSize * this.scaleSpeed;
-			this.m_cam.orthographicSize = orthographicSize2;
+			float oldSize = this.m_cam.orthographicSize;
+			float newSize = this.m_cam.orthographicSize + this.m_cam.orthographicSize * this.scaleSpeed;
+			this.m_cam.orthographicSize = newSize;
 			if (this.m_cam.orthographicSize >= this.DefaultMaxSize / this.adjustor)
 			{
 				this.m_cam.orthographicSize = this.DefaultMaxSize / this.adjustor;
@@ -435,8 +435,8 @@ public class MainCameraScale : MonoBehaviour
 			{
 				this.boost = true;
 			}
-			this.SizeDisX = (this.m_cam.orthographicSize - orthographicSize) * (this.StandardWidth / this.StandardHeight);
-			this.SizeDisY = (this.m_cam.orthographicSize - orthographicSize) * 1f;
+			this.SizeDisX = (this.m_cam.orthographicSize - oldSize) * (this.StandardWidth / this.StandardHeight);
+			this.SizeDisY = (this.m_cam.orthographicSize - oldSize) * 1f;
 			this.BorderScale(this.SizeDisX, this.SizeDisY);
 		}
 		else
@@ -454,14 +454,14 @@ public class MainCameraScale : MonoBehaviour
 	/// When zooming out near an edge, shift inward by the size growth; at MaxStaticCameraSize /
 	/// adjustor or more, snap to the bound instead.
 	/// </summary>
-	private void BorderScale(float _px, float _py)
+	private void BorderScale(float offsetX, float offsetY)
 	{
 		this._target = base.transform.position;
 		this.SizeDisX = (this.m_cam.orthographicSize - this.ConstSize / this.adjustor) * (this.StandardWidth / this.StandardHeight);
 		this.SizeDisY = (this.m_cam.orthographicSize - this.ConstSize / this.adjustor) * 1f;
 		if (this._target.x.CompareTo(-this.MaxPositionX + this.SizeDisX) < 0)
 		{
-			this._target.x += _px;
+			this._target.x += offsetX;
 			if (this.m_cam.orthographicSize >= this.MaxStaticCameraSize / this.adjustor)
 			{
 				this._target.x = -this.MaxPositionX + this.SizeDisX;
@@ -469,7 +469,7 @@ public class MainCameraScale : MonoBehaviour
 		}
 		if (this._target.x.CompareTo(this.MaxPositionX - this.SizeDisX) > 0)
 		{
-			this._target.x -= _px;
+			this._target.x -= offsetX;
 			if (this.m_cam.orthographicSize >= this.MaxStaticCameraSize / this.adjustor)
 			{
 				this._target.x = this.MaxPositionX - this.SizeDisX;
@@ -477,7 +477,7 @@ public class MainCameraScale : MonoBehaviour
 		}
 		if (this._target.y.CompareTo(this.MaxPositionY - this.SizeDisY) > 0)
 		{
-			this._target.y -= _py;
+			this._target.y -= offsetY;
 			if (this.m_cam.orthographicSize >= this.MaxStaticCameraSize / this.adjustor)
 			{
 				this._target.y = this.MaxPositionY - this.SizeDisY;
@@ -485,7 +485,7 @@ public class MainCameraScale : MonoBehaviour
 		}
 		if (this._target.y.CompareTo(-this.MaxPositionY + this.SizeDisY) < 0)
 		{
-			this._target.y += _py;
+			this._target.y += offsetY;
 			if (this.m_cam.orthographicSize >= this.MaxStaticCameraSize / this.adjustor)
 			{
 				this._target.y = -this.MaxPositionY + this.SizeDisY;
@@ -496,41 +496,41 @@ public class MainCameraScale : MonoBehaviour
 
 	private int isEnlarge(Vector2 oP1, Vector2 oP2, Vector2 nP1, Vector2 nP2)
 	{
-		float num = Mathf.Sqrt((oP1.x - oP2.x) * (oP1.x - oP2.x) + (oP1.y - oP2.y) * (oP1.y - oP2.y));
-		float num2 = Mathf.Sqrt((nP1.x - nP2.x) * (nP1.x - nP2.x) + (nP1.y - nP2.y) * (nP1.y - nP2.y));
+		float oldDistance = Mathf.Sqrt((oP1.x - oP2.x) * (oP1.x - oP2.x) + (oP1.y - oP2.y) * (oP1.y - oP2.y));
+		float newDistance = Mathf.Sqrt((nP1.x - nP2.x) * (nP1.x - nP2.x) + (nP1.y - nP2.y) * (nP1.y - nP2.y));
 		// A change under 10 px is ignored. The speed is the pixel change / 800, so a 40 px spread
 		// gives 5% per frame.
-		if (num2 - num >= 10f)
+		if (newDistance - oldDistance >= 10f)
 		{
-			this.scaleSpeed = (num2 - num) / 800f;
+			this.scaleSpeed = (newDistance - oldDistance) / 800f;
 			return 1;
 		}
-		if (num - num2 >= 10f)
+		if (oldDistance - newDistance >= 10f)
 		{
-			this.scaleSpeed = (num - num2) / 800f;
+			this.scaleSpeed = (oldDistance - newDistance) / 800f;
 			return -1;
 		}
 		return 0;
 	}
 
-	private void SetCameraSize(Camera ca)
+	private void SetCameraSize(Camera camera)
 	{
 		// Start size is always BestCameraSize whatever the aspect; adjustor only changes the
 		// limits.
-		float num = 1.6f;
-		float num2 = (float)Screen.width / (float)Screen.height;
+		float baseAspect = 1.6f;
+		float aspect = (float)Screen.width / Screen.height;
 		this.StandardWidth = (float)Screen.width;
 		this.StandardHeight = (float)Screen.height;
-		if (num2 >= num)
+		if (aspect >= baseAspect)
 		{
-			this.adjustor = num2 / num;
+			this.adjustor = aspect / baseAspect;
 		}
 		else
 		{
-			this.adjustor = num / num2;
+			this.adjustor = baseAspect / aspect;
 		}
 		this.initCameraSize = this.BestCameraSize;
-		ca.orthographicSize = this.initCameraSize;
+		camera.orthographicSize = this.initCameraSize;
 		this.m_effectCamera.orthographicSize = this.initCameraSize;
 		this.m_farmerCamera.orthographicSize = this.initCameraSize;
 		this.m_highLightCamera.orthographicSize = this.initCameraSize;
@@ -608,7 +608,7 @@ public class MainCameraScale : MonoBehaviour
 
 	private float startTime;
 
-	private float value;
+	private float holdDuration;
 
 	private Vector2 startMousePosition;
 

@@ -17,34 +17,34 @@ public class SetBattleCameraSize : MonoBehaviour
 	{
 	}
 
-	private void SetCameraSize(Camera ca)
+	private void SetCameraSize(Camera camera)
 	{
-		float num = 0f;
-		float num2 = 1.6f;
-		float num3 = (float)Screen.width / (float)Screen.height;
-		ca.orthographicSize = 4f;
+		float scale = 0f;
+		float baseAspect = 1.6f;
+		float aspect = (float)Screen.width / Screen.height;
+		camera.orthographicSize = 4f;
 		// These listed resolutions keep size 4 unscaled.
 		if ((Screen.width == 2048 && Screen.height == 1536) || (Screen.width == 960 && Screen.height == 640) || (Screen.width == 1024 && Screen.height == 768) || (Screen.width == 2732 && Screen.height == 2048))
 		{
-			num = 1f;
-			ca.orthographicSize /= num;
-			AppConfig.EffectCamera.GetComponent<Camera>().orthographicSize = ca.orthographicSize;
+			scale = 1f;
+			camera.orthographicSize /= scale;
+			AppConfig.EffectCamera.GetComponent<Camera>().orthographicSize = camera.orthographicSize;
 			return;
 		}
-		if (num3 < num2)
+		if (aspect < baseAspect)
 		{
 			// A narrower screen grows the size by the ratio to 1.6 and a wider one shrinks it, so
 			// the visible width stays that of 1.6:1. Example: aspect 1.2 gives 4 * 1.333 = 5.33,
 			// aspect 2.0 gives 4 / 1.25 = 3.2.
-			num = num2 / num3;
-			ca.orthographicSize *= num;
-			AppConfig.EffectCamera.GetComponent<Camera>().orthographicSize = ca.orthographicSize;
+			scale = baseAspect / aspect;
+			camera.orthographicSize *= scale;
+			AppConfig.EffectCamera.GetComponent<Camera>().orthographicSize = camera.orthographicSize;
 		}
 		else
 		{
-			num = num3 / num2;
-			ca.orthographicSize /= num;
-			AppConfig.EffectCamera.GetComponent<Camera>().orthographicSize = ca.orthographicSize;
+			scale = aspect / baseAspect;
+			camera.orthographicSize /= scale;
+			AppConfig.EffectCamera.GetComponent<Camera>().orthographicSize = camera.orthographicSize;
 		}
 	}
 

@@ -87,14 +87,14 @@ namespace LuaFramework
 
             //释放所有文件到数据目录
             string[] files = File.ReadAllLines(infileTemp);
-            string[] fs = null;
+            string[] parts = null;
             string outfileTemp = string.Empty;
             int unzipCount = 0;
             foreach (var file in files)
             {
-                fs = file.Split(new char[] { '|' });
-                infileTemp = resPath + fs[0];
-                outfileTemp = m_dataPath + fs[0];
+                parts = file.Split(new char[] { '|' });
+                infileTemp = resPath + parts[0];
+                outfileTemp = m_dataPath + parts[0];
 
                 string dir = Path.GetDirectoryName(outfileTemp);
                 if (!Directory.Exists(dir)) Directory.CreateDirectory(dir);

@@ -34,7 +34,7 @@ namespace LuaFramework
             yield return new WaitForEndOfFrame();
             ObjectUtil.AddComponent<LuaBehaviour>(go);
 
-            if ((func as LuaFunction) != null) func.Call(luaTable, go);
+            if (func != null) func.Call(luaTable, go);
         }
 
 
