@@ -90,12 +90,12 @@ namespace Bow.UI
         /// type identifies which connection answered: 9200 for the main client, 9300 for the fight
         /// client. The alert is hidden first so a failed fight reconnect can show it again below.
         /// </summary>
-        private void ConnectCallback(int type, bool flag)
+        private void ConnectCallback(int type, bool connected)
         {
             GUIManager.Instance.AlertView.Hide();
             if (type == 9200)
             {
-                if (flag)
+                if (connected)
                 {
                     // A failed main connect shows nothing further here.
                     AppFacade.Instance.GetManager<LuaManager>("LuaScriptMgr").StartMain();
@@ -103,7 +103,7 @@ namespace Bow.UI
             }
             else if (type == 9300)
             {
-                if (flag)
+                if (connected)
                 {
                     PublicData.SocketData.CtoS.Game.ReconnectFightCSData perLoad = new PublicData.SocketData.CtoS.Game.ReconnectFightCSData();
                     // FightingFlag true marks this packet as a rejoin to a running fight.

@@ -123,32 +123,32 @@ namespace Bow.UI
             PublicData.Player.SoldierType currentSoldierType= PublicData.Player.SoldierType.LAND_SOLDIER;
             for (int i = 0; i < fightSoldierList.Count; i++)
             {
-                SoldierInfo tmp = DataManager.Instance.GetSoldierInfoById(fightSoldierList[i].ID);
-                tmp.Count = fightSoldierList[i].Count;
+                SoldierInfo soldierInfo = DataManager.Instance.GetSoldierInfoById(fightSoldierList[i].ID);
+                soldierInfo.Count = fightSoldierList[i].Count;
                 //获取多少个兵种召唤信息
-                int limitCount = GetLimitCount(tmp.SoldierType, tmp.KindType.GetHashCode());
+                int limitCount = GetLimitCount(soldierInfo.SoldierType, soldierInfo.KindType.GetHashCode());
                 // A limit of 0 means the soldier is left out entirely, with no button and no
                 // count.
                 if (limitCount > 0)
                 {
-                    currentSoldierType = (PublicData.Player.SoldierType)tmp.SoldierType;
-                    if(tmp.SoldierType== PublicData.Player.SoldierType.AIR_SOLDIER.GetHashCode())
+                    currentSoldierType = (PublicData.Player.SoldierType)soldierInfo.SoldierType;
+                    if(soldierInfo.SoldierType== PublicData.Player.SoldierType.AIR_SOLDIER.GetHashCode())
                     {
                         // Air soldiers are counted together with DragonKnight, which is the only
                         // flying key in SoldierCountDic.
                         currentSoldierType = PublicData.Player.SoldierType.DragonKnight;
                     }
-                    view.CreateSoldierBtn(tmp);
+                    view.CreateSoldierBtn(soldierInfo);
                     // New players get the buttons but their counts stay at the model's default of
                     // 0.
                     if(!ConfigManager.Instance.IsNewPlayer)
                     {
-                        SetSoldierCountInfo(currentSoldierType, tmp.KindType, tmp.Count);
+                        SetSoldierCountInfo(currentSoldierType, soldierInfo.KindType, soldierInfo.Count);
                     }
                 }
                 else
                 {
-                    Debug.Log(tmp.SoldierName + " 表中的出并限制填的是0");
+                    Debug.Log(soldierInfo.SoldierName + " 表中的出并限制填的是0");
                 }
               
             }
@@ -460,16 +460,16 @@ namespace Bow.UI
         {
             view.PlayStartGameEffect();
         }
-        internal void SetTabBtnEnable(int type, bool flag)
+        internal void SetTabBtnEnable(int type, bool enable)
         {
             // Tab type 1 is guards, 2 is dragons; any other value is ignored.
             if (type == 1)
             {
-                view.SetGuardBtnEnable(flag);
+                view.SetGuardBtnEnable(enable);
             }
             else if (type == 2)
             {
-                view.SetDragonBtnEnable(flag);
+                view.SetDragonBtnEnable(enable);
             }
         }
         internal void ShowSkillBtn()
@@ -492,8 +492,8 @@ namespace Bow.UI
         {
             for (int i = 0; i < soldierIdList.Count; i++)
             {
-                SoldierInfo tmp = DataManager.Instance.GetSoldierInfoById(soldierIdList[i]);
-                view.CreateSoldierBtnSingleFight(tmp);
+                SoldierInfo soldierInfo = DataManager.Instance.GetSoldierInfoById(soldierIdList[i]);
+                view.CreateSoldierBtnSingleFight(soldierInfo);
             }
         }
     }

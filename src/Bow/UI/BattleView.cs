@@ -261,17 +261,17 @@ namespace Bow.UI
             {
                 // The troop buttons are laid out on a 140-unit step, so the panel snaps to a whole
                 // multiple of 140 after a drag. Integer division and remainder truncate toward
-                // zero and keep the sign of x. For positive offsets 200 gives x = 1 and num = 60,
-                // which snaps back to 140, while 230 gives num = 90, which snaps forward to 280.
+                // zero and keep the sign of x. For positive offsets 200 gives x = 1 and remainder = 60,
+                // which snaps back to 140, while 230 gives remainder = 90, which snaps forward to 280.
                 // The far step goes the remainder's way, so -230 snaps to -280.
                 if ((int)m_troopView.transform.localPosition.x % 140 != 0)
                 {
                     int x = (int)m_troopView.transform.localPosition.x / 140;
 
-                    int num = (int)m_troopView.transform.localPosition.x % 140;
+                    int remainder = (int)m_troopView.transform.localPosition.x % 140;
 
                     // A remainder of exactly 70 counts as the near side and snaps back.
-                    if (Math.Abs(num) <= 70)
+                    if (Math.Abs(remainder) <= 70)
                     {
                         SpringPanel.Begin(m_currentPanel.gameObject, new Vector3(140 * x, m_currentPanel.transform.localPosition.y
                                             , m_currentPanel.transform.localPosition.z), 13f);
@@ -279,7 +279,7 @@ namespace Bow.UI
                     }
                     else
                     {
-                        SpringPanel.Begin(m_currentPanel.gameObject, new Vector3(140 * (x + Math.Sign(num)), m_currentPanel.transform.localPosition.y
+                        SpringPanel.Begin(m_currentPanel.gameObject, new Vector3(140 * (x + Math.Sign(remainder)), m_currentPanel.transform.localPosition.y
                             , m_currentPanel.transform.localPosition.z), 13f);
                         m_currentPanel.onFinished += this.OnMovePanelFinished;
                     }
@@ -298,9 +298,9 @@ namespace Bow.UI
                 {
                     int x = (int)m_dragonKninghtView.transform.localPosition.x / 140;
 
-                    int num = (int)m_dragonKninghtView.transform.localPosition.x % 140;
+                    int remainder = (int)m_dragonKninghtView.transform.localPosition.x % 140;
 
-                    if (Math.Abs(num) <= 70)
+                    if (Math.Abs(remainder) <= 70)
                     {
                         SpringPanel.Begin(m_currentPanel.gameObject, new Vector3(140 * x, m_currentPanel.transform.localPosition.y
                                             , m_currentPanel.transform.localPosition.z), 13f);
@@ -309,7 +309,7 @@ namespace Bow.UI
                     }
                     else
                     {
-                        SpringPanel.Begin(m_currentPanel.gameObject, new Vector3(140 * (x + Math.Sign(num)), m_currentPanel.transform.localPosition.y
+                        SpringPanel.Begin(m_currentPanel.gameObject, new Vector3(140 * (x + Math.Sign(remainder)), m_currentPanel.transform.localPosition.y
                             , m_currentPanel.transform.localPosition.z), 13f);
                         m_currentPanel.onFinished += this.OnMovePanelFinished;
                     }
@@ -326,9 +326,9 @@ namespace Bow.UI
                 {
                     int x = (int)m_guardView.transform.localPosition.x / 140;
 
-                    int num = (int)m_guardView.transform.localPosition.x % 140;
+                    int remainder = (int)m_guardView.transform.localPosition.x % 140;
 
-                    if (Math.Abs(num) <= 70)
+                    if (Math.Abs(remainder) <= 70)
                     {
                         SpringPanel.Begin(m_currentPanel.gameObject, new Vector3(140 * x, m_currentPanel.transform.localPosition.y
                                             , m_currentPanel.transform.localPosition.z), 13f);
@@ -336,7 +336,7 @@ namespace Bow.UI
                     }
                     else
                     {
-                        SpringPanel.Begin(m_currentPanel.gameObject, new Vector3(140 * (x + Math.Sign(num)), m_currentPanel.transform.localPosition.y
+                        SpringPanel.Begin(m_currentPanel.gameObject, new Vector3(140 * (x + Math.Sign(remainder)), m_currentPanel.transform.localPosition.y
                             , m_currentPanel.transform.localPosition.z), 13f);
                         m_currentPanel.onFinished += this.OnMovePanelFinished;
                     }
@@ -443,10 +443,10 @@ namespace Bow.UI
             SetAngerValue(m_curAnger, 1);
         }
 
-        internal void SetSkillLockActive(bool flag)
+        internal void SetSkillLockActive(bool active)
         {
-            m_skillLock.gameObject.SetActive(flag);
-            if (flag)
+            m_skillLock.gameObject.SetActive(active);
+            if (active)
             {
                 UIEventListener.Get(m_skillLock.gameObject).onClick += this.OnSkillLockClickHandle;
             }
@@ -469,7 +469,7 @@ namespace Bow.UI
             BoxCollider collider = null;
             // A total of 0 or less locks the tab: the lock overlay is shown and the tab's collider
             // is disabled, so the tab cannot be selected.
-            bool flag = total <= 0;
+            bool isLocked = total <= 0;
 
             if (type == SoldierType.Enum_Melee)
             {
@@ -487,10 +487,10 @@ namespace Bow.UI
                 collider = m_DragonBtn.GetComponent<BoxCollider>();
             }
 
-            lockObj.SetActive(flag);
-            collider.enabled = !flag;
+            lockObj.SetActive(isLocked);
+            collider.enabled = !isLocked;
 
-            if (flag)
+            if (isLocked)
             {
                 UIEventListener.Get(lockObj).onClick += this.OnLockClickHandle;
             }
@@ -689,7 +689,7 @@ namespace Bow.UI
 
         internal void RemoveSoldierBtnByType(SoldierType type,KindType kind)
         {
-            List<int> list = new List<int>();
+            List<int> removeIds = new List<int>();
             // Keys are collected first and removed afterwards, because removing from a Dictionary
             // while enumerating it throws InvalidOperationException.
             foreach (var item in m_soldierBtnDic)
@@ -700,13 +700,13 @@ namespace Bow.UI
                 if ((type == SoldierType.Enum_Melee && kind == item.Value.KindBtnType) 
                     || ((type == SoldierType.Enum_Fly || type == SoldierType.Enum_Aircraft) && type == item.Value.SoldierBtnType))
                 {
-                    list.Add(item.Key);
+                    removeIds.Add(item.Key);
                 }
             }
 
-            for (int i = 0; i < list.Count; i++)
+            for (int i = 0; i < removeIds.Count; i++)
             {
-                RemoveSoldierBtnById(list[i]);
+                RemoveSoldierBtnById(removeIds[i]);
             }
 
             UIGrid grid = null;
@@ -749,7 +749,6 @@ namespace Bow.UI
         internal void CreateSoldierIconInGrid(SoldierInfo info)
         {
             m_showCreateSoldier.SetActive(true);
-            string str = info.SoldierType.ToString() + "|" + info.Id.ToString();
             GameObject go = LuaFramework.ObjectPoolManager.Instance.LoadObjectByName(PrefabsName.SoldierCreateIcon,
                 m_createGrid.transform, false);
             UISprite sprite = go.GetComponent<UISprite>();
@@ -948,12 +947,12 @@ namespace Bow.UI
             }
         }
 
-        private IEnumerator ShowParticleTask(GameObject obj)
+        private IEnumerator ShowParticleTask(GameObject effect)
         {
-            obj.SetActive(true);
+            effect.SetActive(true);
             // The first ParticleSystem's duration sets the wait, so the object must have at least
             // one ParticleSystem child.
-            ParticleSystem[] particleArr = obj.GetComponentsInChildren<ParticleSystem>();
+            ParticleSystem[] particleArr = effect.GetComponentsInChildren<ParticleSystem>();
             for (int i = 0; i < particleArr.Length; i++)
             {
                 particleArr[i].Play();
@@ -1044,22 +1043,22 @@ namespace Bow.UI
             base.Show();
         }
 
-        internal void SetDragonBtnEnable(bool flag)
+        internal void SetDragonBtnEnable(bool enable)
         {
-            m_DragonBtn.GetComponent<BoxCollider>().enabled = flag;
+            m_DragonBtn.GetComponent<BoxCollider>().enabled = enable;
             // Enabling a tab also selects it and switches to it. Disabling only turns off its
             // collider and leaves the current tab as it is.
-            if (flag)
+            if (enable)
             {
                 m_DragonBtn.value = true;
                 TabCutHandle(m_DragonBtn.gameObject);
             }
         }
 
-        internal void SetGuardBtnEnable(bool flag)
+        internal void SetGuardBtnEnable(bool enable)
         {
-            m_GuardBtn.GetComponent<BoxCollider>().enabled = flag;
-            if (flag)
+            m_GuardBtn.GetComponent<BoxCollider>().enabled = enable;
+            if (enable)
             {
                 m_GuardBtn.value = true;
                 TabCutHandle(m_GuardBtn.gameObject);
@@ -1078,15 +1077,15 @@ namespace Bow.UI
             }
         }
 
-        private IEnumerator PlayIconNum(GameObject icon,GameObject num)
+        private IEnumerator PlayIconNum(GameObject icon,GameObject numLabel)
         {
             // Pulses the icon and number to 1.2 times their size for 0.2 s, then scales them back
             // to 1.
             TweenScale.Begin(icon, 0.2f, 1.2f * Vector3.one);
-            TweenScale.Begin(num, 0.2f, 1.2f * Vector3.one);
+            TweenScale.Begin(numLabel, 0.2f, 1.2f * Vector3.one);
             yield return new WaitForSeconds(0.2f);
             TweenScale.Begin(icon, 0.2f, Vector3.one);
-            TweenScale.Begin(num, 0.2f, Vector3.one);
+            TweenScale.Begin(numLabel, 0.2f, Vector3.one);
         }
 
     }

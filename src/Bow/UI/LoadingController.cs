@@ -23,12 +23,12 @@ namespace Bow.UI
         }
 
         /// <summary>
-        /// num divided by sum sets the slider, and when num reaches sum the load counts as
+        /// doneCount divided by sum sets the slider, and when doneCount reaches sum the load counts as
         /// finished.
         /// </summary>
-        public void UpdateProgress(int num, int sum)
+        public void UpdateProgress(int doneCount, int sum)
         {
-            view.UpdateProgress(num, sum);
+            view.UpdateProgress(doneCount, sum);
         }
 
         public void SetUpdateInfo(string value, LoadState state)

@@ -98,8 +98,8 @@ namespace Bow.UI
 
             // The upper bound of Range is exclusive for ints, so the result is always a valid
             // index.
-            int num = UnityEngine.Random.Range(0, m_textList.Count);
-            m_contentLabel.text = m_textList[num];
+            int tipIndex = UnityEngine.Random.Range(0, m_textList.Count);
+            m_contentLabel.text = m_textList[tipIndex];
             GameObject thumb = LuaFramework.ObjectPoolManager.Instance.LoadObjectByName("Effect/AngerAdd/LoadEffect",
                                                         m_Slider.transform, true);
             thumb.transform.localPosition = Vector3.zero;
@@ -125,13 +125,13 @@ namespace Bow.UI
                 m_loadLabel.text = "Update...";
             }
         }
-        public void UpdateProgress(int num, int sum)
+        public void UpdateProgress(int doneCount, int sum)
         {
             m_checkUpdateLabel.gameObject.SetActive(false);
             m_Slider.gameObject.SetActive(true);
-            // A sum of 0 gives NaN or infinity here. For example, num 3 and sum 4 gives 0.75.
-            m_Slider.value = (float)num / (float)sum * 1.0f;
-            if (num >= sum)
+            // A sum of 0 gives NaN or infinity here. For example, doneCount 3 and sum 4 gives 0.75.
+            m_Slider.value = (float)doneCount / sum * 1.0f;
+            if (doneCount >= sum)
             {
                 TweenFinished();
             }

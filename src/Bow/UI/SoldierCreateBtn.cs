@@ -109,7 +109,7 @@ namespace Bow.UI
         int SetCostGoldNum()
         {
             int costGold = 0;
-            if (m_info.SoldierType == 3)//守卫
+            if (m_info.SoldierType == (int)PublicData.Player.SoldierType.Guard)//守卫
             {
                 Data.Table.SoldierUpgradeInfo upgradeInfo = DataManager.Instance.GetSoldierUpgradeInfoById(m_info.Id);
                 if (upgradeInfo != null)
@@ -153,11 +153,11 @@ namespace Bow.UI
             // even when the player cannot afford it.
             if (ScenesManager.Instance.ScenesData.BattleGold >= m_costGold || ConfigManager.Instance.IsNewPlayer)//新手引导用
             {
-                if (m_info.SoldierType != 3)
+                if (m_info.SoldierType != (int)PublicData.Player.SoldierType.Guard)
                 {
                     SendCostGoldPkg();
                 }
-                else if (m_info.SoldierType == 3 && m_level <= 5)
+                else if (m_info.SoldierType == (int)PublicData.Player.SoldierType.Guard && m_level <= 5)
                 {
                     PlayGuardUpEffect();
                     vp_GlobalEvent<SoldierInfo>.Send(Event.EventName.AddSOLDIERBYTYPE, m_info);

@@ -71,11 +71,11 @@ namespace Bow.UI.Interface
         }
         #endregion
 
-        protected void SetMaskShow(bool flag)
+        protected void SetMaskShow(bool show)
         {
             if (m_mask != null)
             {
-                m_mask.SetActive(flag);
+                m_mask.SetActive(show);
             }
         }
 
@@ -100,17 +100,17 @@ namespace Bow.UI.Interface
             RefectionHelper.MemberProcessor<UIWidgetAttribute> worker = (m, attr) =>
             {
                 FieldInfo field = m as FieldInfo;
-                object comp = LuaFramework.ObjectPoolManager.Instance.GetChildByName(ui, attr.WidgetName);
-                if (comp == null)
+                object widget = LuaFramework.ObjectPoolManager.Instance.GetChildByName(ui, attr.WidgetName);
+                if (widget == null)
                 {
                     return;
                 }
-                if (field.FieldType.Equals(comp.GetType()) == false)
+                if (field.FieldType.Equals(widget.GetType()) == false)
                 {
-                    GameObject gob = comp as GameObject;                
-                    comp = gob.GetComponent(field.FieldType);
+                    GameObject widgetObject = widget as GameObject;                
+                    widget = widgetObject.GetComponent(field.FieldType);
                 }
-                field.SetValue(this, comp);
+                field.SetValue(this, widget);
             };
             RefectionHelper.ProcessInstanceFieldWithCustomAttribute<UIWidgetAttribute>(this, worker);
         }

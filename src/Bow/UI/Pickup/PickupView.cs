@@ -51,9 +51,9 @@ namespace Bow.UI.Pickup
         /// <summary>
         /// Connected: asks for a normal battle. Not connected: matchmaking ends.
         /// </summary>
-        private void OnFightConnected(int type, bool flag)
+        private void OnFightConnected(int type, bool connected)
         {
-            if (flag)
+            if (connected)
             {
                 PickUpData data = new PickUpData();
                 data.GameType = (int)GameType.NormalFight;
