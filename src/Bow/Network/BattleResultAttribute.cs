@@ -55,32 +55,32 @@ namespace Bow.Network
 
             // The losing camp: Enemy when we won, Self when we lost. Its crew soldiers are removed
             // unless time ran out; every other soldier goes idle.
-            BattleCamp battleCamp = (battleResultSCData.IsWin ? BattleCamp.Enemy : BattleCamp.Self);
-            List<SoldierContext> contextsList = ScenesManager.Instance.ScenesData.GetSoldierContextByCamp(-1, battleCamp);
-            if (contextsList!=null)
+            BattleCamp losingCamp = (battleResultSCData.IsWin ? BattleCamp.Enemy : BattleCamp.Self);
+            List<SoldierContext> losingSoldiers = ScenesManager.Instance.ScenesData.GetSoldierContextByCamp(-1, losingCamp);
+            if (losingSoldiers!=null)
             {
-                for (int i = 0; i < contextsList.Count; i++)
+                for (int i = 0; i < losingSoldiers.Count; i++)
                 {
-                    if (contextsList[i].Info.SoldierType == (int)SoldierType.Crew && battleResultSCData.TimeOverFlag == false)
+                    if (losingSoldiers[i].Info.SoldierType == (int)SoldierType.Crew && battleResultSCData.TimeOverFlag == false)
                     {
-                        contextsList[i].RemoveSoldier();
+                        losingSoldiers[i].RemoveSoldier();
                     }
                     else
                     {
-                        contextsList[i].Idle();
+                        losingSoldiers[i].Idle();
                     }
                 }
             }
 
             // The winning camp cheers, and the result screen opens after the three-second cheer;
             // with no soldier list it opens at once.
-            BattleCamp battleCamp2 = (battleResultSCData.IsWin ? BattleCamp.Self : BattleCamp.Enemy);
-            List<SoldierContext> contexts = ScenesManager.Instance.ScenesData.GetSoldierContextByCamp(-1, battleCamp2);
-            if (contexts!=null)
+            BattleCamp winningCamp = (battleResultSCData.IsWin ? BattleCamp.Self : BattleCamp.Enemy);
+            List<SoldierContext> winningSoldiers = ScenesManager.Instance.ScenesData.GetSoldierContextByCamp(-1, winningCamp);
+            if (winningSoldiers!=null)
             {
-                for (int i = 0; i < contexts.Count; i++)
+                for (int i = 0; i < winningSoldiers.Count; i++)
                 {
-                    contexts[i].Cheer();
+                    winningSoldiers[i].Cheer();
                 }
                 Task task = new Task(ShowResultTask(), true);
             }
@@ -128,17 +128,17 @@ namespace Bow.Network
             battleResultSCData.FoodCount = Convert.ToInt32(luaTable["FoodCount"]);
             battleResultSCData.TimeOverFlag = Convert.ToBoolean(luaTable["TimeOverFlag"]);
             battleResultSCData.DieSoldierList = new Dictionary<int, int>();
-            object[] objArray = (luaTable["DieSoldierList"] as LuaTable).ToArray();
-            for (int i = 0; i < objArray.Length; i++)
+            object[] dieSoldierTables = (luaTable["DieSoldierList"] as LuaTable).ToArray();
+            for (int i = 0; i < dieSoldierTables.Length; i++)
             {
-                LuaTable table = objArray[i] as LuaTable;
+                LuaTable table = dieSoldierTables[i] as LuaTable;
                 battleResultSCData.DieSoldierList.Add(Convert.ToInt32(table["ID"]), Convert.ToInt32(table["Count"]));
             }
             battleResultSCData.BoxList = new Dictionary<int, int>();
-            object[] items = (luaTable["BoxList"] as LuaTable).ToArray();
-            for (int i = 0; i < items.Length; i++)
+            object[] boxTables = (luaTable["BoxList"] as LuaTable).ToArray();
+            for (int i = 0; i < boxTables.Length; i++)
             {
-                LuaTable table = items[i] as LuaTable;
+                LuaTable table = boxTables[i] as LuaTable;
                 battleResultSCData.BoxList.Add(Convert.ToInt32(table["ID"]), Convert.ToInt32(table["Count"]));
             }
             

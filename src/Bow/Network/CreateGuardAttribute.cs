@@ -26,31 +26,31 @@ namespace Bow.Network
         /// </summary>
         public override void HandleFightPkgFromLua(int secondCode, LuaTable luaTable)
         {
-            CreateGuardSCData createSoldierSCData = TransferLuaTableToSCData(luaTable);
+            CreateGuardSCData createGuardSCData = TransferLuaTableToSCData(luaTable);
             
             GuardInfo guardInfo = new GuardInfo();
-            guardInfo.Team = createSoldierSCData.Team;
-            guardInfo.GuardId = createSoldierSCData.Id;
-            guardInfo.LivingId = createSoldierSCData.LivingId;
-            guardInfo.PosIndex = createSoldierSCData.PosIndex;
+            guardInfo.Team = createGuardSCData.Team;
+            guardInfo.GuardId = createGuardSCData.Id;
+            guardInfo.LivingId = createGuardSCData.LivingId;
+            guardInfo.PosIndex = createGuardSCData.PosIndex;
 
             // The info comes from a Create lookup, so overwriting its stats below affects only
             // this guard.
-            SoldierInfo soldierInfo = DataManager.Instance.GetSoldierInfoById(createSoldierSCData.Id,GetObjectWay.Create);
-            soldierInfo.Attack = createSoldierSCData.Attack;
-            soldierInfo.Defense = createSoldierSCData.Defence;
-            soldierInfo.Blood = createSoldierSCData.Blood;
-            soldierInfo.LivingId = createSoldierSCData.LivingId;
+            SoldierInfo soldierInfo = DataManager.Instance.GetSoldierInfoById(createGuardSCData.Id,GetObjectWay.Create);
+            soldierInfo.Attack = createGuardSCData.Attack;
+            soldierInfo.Defense = createGuardSCData.Defence;
+            soldierInfo.Blood = createGuardSCData.Blood;
+            soldierInfo.LivingId = createGuardSCData.LivingId;
 
             BattleScenes.Instance.AddGuard(guardInfo, soldierInfo);
 
-            BattleCamp battleCamp = ScenesManager.Instance.ScenesData.GetPlayerCampByTeam(createSoldierSCData.Team);
+            BattleCamp battleCamp = ScenesManager.Instance.ScenesData.GetPlayerCampByTeam(createGuardSCData.Team);
             // Gold is charged only to the local player, since the opponent's gold is not tracked
             // here.
             if (battleCamp == BattleCamp.Self)
             {
                 // Cost is applied as a negative amount, so a CostGold of 50 adds -50 gold.
-                int subMoney =  (-1) * DataManager.Instance.GetSoldierUpgradeInfoById(createSoldierSCData.Id).CostGold;
+                int subMoney =  (-1) * DataManager.Instance.GetSoldierUpgradeInfoById(createGuardSCData.Id).CostGold;
                 ScenesManager.Instance.ScenesData.AddGoldNum(subMoney);                
                 GUIManager.Instance.BattleUI.SetGoldNumText();
             }

@@ -107,17 +107,17 @@ namespace Bow.Network
             battleResultSCData.FoodCount = Convert.ToInt32(luaTable["FoodCount"]);
             battleResultSCData.TimeOverFlag = Convert.ToBoolean(luaTable["TimeOverFlag"]);
             battleResultSCData.DieSoldierList = new Dictionary<int, int>();
-            object[] objArray = (luaTable["DieSoldierList"] as LuaTable).ToArray();
-            for (int i = 0; i < objArray.Length; i++)
+            object[] dieSoldierTables = (luaTable["DieSoldierList"] as LuaTable).ToArray();
+            for (int i = 0; i < dieSoldierTables.Length; i++)
             {
-                LuaTable table = objArray[i] as LuaTable;
+                LuaTable table = dieSoldierTables[i] as LuaTable;
                 battleResultSCData.DieSoldierList.Add(Convert.ToInt32(table["ID"]), Convert.ToInt32(table["Count"]));
             }
             battleResultSCData.BoxList = new Dictionary<int, int>();
-            object[] items = (luaTable["BoxList"] as LuaTable).ToArray();
-            for (int i = 0; i < items.Length; i++)
+            object[] boxTables = (luaTable["BoxList"] as LuaTable).ToArray();
+            for (int i = 0; i < boxTables.Length; i++)
             {
-                LuaTable table = items[i] as LuaTable;
+                LuaTable table = boxTables[i] as LuaTable;
                 battleResultSCData.BoxList.Add(Convert.ToInt32(table["ID"]), Convert.ToInt32(table["Count"]));
             }
             

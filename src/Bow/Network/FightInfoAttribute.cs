@@ -35,58 +35,58 @@ namespace Bow.Network
             fightBothSidesData.FightList = new List<FightPlayerInfo>();
             // Each entry is one player. Missing nested tables throw on ToArray, and duplicate IDs
             // in the limit lists throw on Add.
-            object[] source = (luaTable["FightList"] as LuaTable).ToArray();
-            for (int i = 0; i < source.Length; i++)
+            object[] playerTables = (luaTable["FightList"] as LuaTable).ToArray();
+            for (int i = 0; i < playerTables.Length; i++)
             {
-                LuaTable table = source[i] as LuaTable;
+                LuaTable playerTable = playerTables[i] as LuaTable;
                 FightPlayerInfo fightPlayerInfo = new FightPlayerInfo();
-                fightPlayerInfo.PlayerID = Convert.ToInt64(table["PlayerID"]);
-                fightPlayerInfo.Blood = Convert.ToInt32(table["Blood"]);
-                fightPlayerInfo.Team = Convert.ToInt32(table["Team"]);
-                fightPlayerInfo.HostLevel = Convert.ToInt32(table["HostLevel"]);
-                fightPlayerInfo.GuardPosCount = Convert.ToInt32(table["GuardPosCount"]);
-                fightPlayerInfo.HeadId = Convert.ToInt32(table["HeadId"]);
-                fightPlayerInfo.CupCount = Convert.ToInt32(table["CupCount"]);
-                fightPlayerInfo.AddGoldNum = Convert.ToInt32(table["AddGoldNum"]);
-                fightPlayerInfo.PlayerName = (string)table["PlayerName"];
+                fightPlayerInfo.PlayerID = Convert.ToInt64(playerTable["PlayerID"]);
+                fightPlayerInfo.Blood = Convert.ToInt32(playerTable["Blood"]);
+                fightPlayerInfo.Team = Convert.ToInt32(playerTable["Team"]);
+                fightPlayerInfo.HostLevel = Convert.ToInt32(playerTable["HostLevel"]);
+                fightPlayerInfo.GuardPosCount = Convert.ToInt32(playerTable["GuardPosCount"]);
+                fightPlayerInfo.HeadId = Convert.ToInt32(playerTable["HeadId"]);
+                fightPlayerInfo.CupCount = Convert.ToInt32(playerTable["CupCount"]);
+                fightPlayerInfo.AddGoldNum = Convert.ToInt32(playerTable["AddGoldNum"]);
+                fightPlayerInfo.PlayerName = (string)playerTable["PlayerName"];
                 fightPlayerInfo.SkillList = new List<SkillInfo>();
-                object[] items = (table["SkillList"] as LuaTable).ToArray();
-                for (int j = 0; j < items.Length; j++)
+                object[] skillTables = (playerTable["SkillList"] as LuaTable).ToArray();
+                for (int j = 0; j < skillTables.Length; j++)
                 {
-                    LuaTable table2 = items[j] as LuaTable;
-                    SkillInfo s = new SkillInfo();
-                    s.ID = Convert.ToInt32(table2["ID"]);
-                    s.CostPower = Convert.ToInt32(table2["CostPower"]);
-                    s.Name = (string)table2["Name"];
-                    s.IconName = (string)table2["IconName"]; 
-                    s.AnimationName = (string)table2["AnimationName"];
-                    s.HeadSkillEffectName = (string)table2["HeadSkillEffectName"];
-                    fightPlayerInfo.SkillList.Add(s);
+                    LuaTable skillTable = skillTables[j] as LuaTable;
+                    SkillInfo skill = new SkillInfo();
+                    skill.ID = Convert.ToInt32(skillTable["ID"]);
+                    skill.CostPower = Convert.ToInt32(skillTable["CostPower"]);
+                    skill.Name = (string)skillTable["Name"];
+                    skill.IconName = (string)skillTable["IconName"]; 
+                    skill.AnimationName = (string)skillTable["AnimationName"];
+                    skill.HeadSkillEffectName = (string)skillTable["HeadSkillEffectName"];
+                    fightPlayerInfo.SkillList.Add(skill);
                 }
                 fightPlayerInfo.FightSoldierList = new List<FightSoldierInfo>();
-                object[] objArray3 = (table["FightSoldierList"] as LuaTable).ToArray();
-                for (int k = 0; k < objArray3.Length; k++)
+                object[] soldierTables = (playerTable["FightSoldierList"] as LuaTable).ToArray();
+                for (int k = 0; k < soldierTables.Length; k++)
                 {
-                    LuaTable table3 = objArray3[k] as LuaTable;
-                    FightSoldierInfo info3 = new FightSoldierInfo();
-                    info3.ID = Convert.ToInt32(table3["ID"]);
-                    info3.Count = Convert.ToInt32(table3["Count"]);
-                    info3.DisplayOrder = Convert.ToInt32(table3["DisplayOrder"]);
-                    fightPlayerInfo.FightSoldierList.Add(info3);
+                    LuaTable soldierTable = soldierTables[k] as LuaTable;
+                    FightSoldierInfo soldierInfo = new FightSoldierInfo();
+                    soldierInfo.ID = Convert.ToInt32(soldierTable["ID"]);
+                    soldierInfo.Count = Convert.ToInt32(soldierTable["Count"]);
+                    soldierInfo.DisplayOrder = Convert.ToInt32(soldierTable["DisplayOrder"]);
+                    fightPlayerInfo.FightSoldierList.Add(soldierInfo);
                 }
                 fightPlayerInfo.TroopsLimitCountDic = new Dictionary<int, int>();
-                object[] objArray4 = (table["TroopsLimitCountDic"] as LuaTable).ToArray();
-                for (int l = 0; l < objArray4.Length; l++)
+                object[] troopsLimitTables = (playerTable["TroopsLimitCountDic"] as LuaTable).ToArray();
+                for (int l = 0; l < troopsLimitTables.Length; l++)
                 {
-                    LuaTable table4 = objArray4[l] as LuaTable;
-                    fightPlayerInfo.TroopsLimitCountDic.Add(Convert.ToInt32(table4["ID"]), Convert.ToInt32(table4["Count"]));
+                    LuaTable troopsLimitTable = troopsLimitTables[l] as LuaTable;
+                    fightPlayerInfo.TroopsLimitCountDic.Add(Convert.ToInt32(troopsLimitTable["ID"]), Convert.ToInt32(troopsLimitTable["Count"]));
                 }
                 fightPlayerInfo.DragonKnightLimitCountDic = new Dictionary<int, int>();
-                object[] objArray5 = (table["DragonKnightLimitCountDic"] as LuaTable).ToArray();
-                for (int m = 0; m < objArray5.Length; m++)
+                object[] dragonKnightLimitTables = (playerTable["DragonKnightLimitCountDic"] as LuaTable).ToArray();
+                for (int m = 0; m < dragonKnightLimitTables.Length; m++)
                 {
-                    LuaTable table5 = objArray5[m] as LuaTable;
-                    fightPlayerInfo.DragonKnightLimitCountDic.Add(Convert.ToInt32(table5["ID"]), Convert.ToInt32(table5["Count"]));
+                    LuaTable dragonKnightLimitTable = dragonKnightLimitTables[m] as LuaTable;
+                    fightPlayerInfo.DragonKnightLimitCountDic.Add(Convert.ToInt32(dragonKnightLimitTable["ID"]), Convert.ToInt32(dragonKnightLimitTable["Count"]));
                 }
                 fightBothSidesData.FightList.Add(fightPlayerInfo);
             }

@@ -1,5 +1,6 @@
 using LuaFramework;
 using LuaInterface;
+using PublicData.SocketData;
 using PublicData.SocketData.CtoS;
 using PublicData.SocketData.CtoS.Game;
 using PublicLibrary.EnumList;
@@ -68,7 +69,7 @@ namespace Bow.Network
             }
 
             // A second code of -1 is the value SendFightPkg treats as "write no sub-code byte".
-            LuaToCSFunction.CallToLuaFunction("SendFightServerPkg", new object[] { (short)2, (int)-1, data.GetLuaParams() });
+            LuaToCSFunction.CallToLuaFunction("SendFightServerPkg", new object[] { (short)FightPackageTypeEnum.FightInfo, -1, data.GetLuaParams() });
         }
 
         /// <summary>
@@ -77,7 +78,7 @@ namespace Bow.Network
         /// <param name="data"></param>
         internal void SendReconnectPkg(ReconnectFightCSData data)
         {
-            LuaToCSFunction.CallToLuaFunction("SendFightServerPkg", new object[] { (short)3, (short)16, data.GetLuaParams() });
+            LuaToCSFunction.CallToLuaFunction("SendFightServerPkg", new object[] { (short)FightPackageTypeEnum.Fight, (short)FightTwoPackageTypeEnum.ReconnectInfo, data.GetLuaParams() });
         }
 
         /// <summary>
@@ -85,7 +86,7 @@ namespace Bow.Network
         /// </summary>
         internal void SendPickUpCancelPkg()
         {
-            LuaToCSFunction.CallToLuaFunction("SendFightServerPkg", new object[] { (short)5, (int)-1 });
+            LuaToCSFunction.CallToLuaFunction("SendFightServerPkg", new object[] { (short)FightPackageTypeEnum.PickUpCancel, -1 });
         }
 
         /// <summary>
@@ -94,7 +95,7 @@ namespace Bow.Network
         /// <param name="data"></param>
         internal void SendCostGoldSoldier(CostGoldSoldierCSData data)
         {
-            LuaToCSFunction.CallToLuaFunction("SendFightServerPkg", new object[] { (short)3, (short)15, data.GetLuaParams() });
+            LuaToCSFunction.CallToLuaFunction("SendFightServerPkg", new object[] { (short)FightPackageTypeEnum.Fight, (short)FightTwoPackageTypeEnum.CostGoldSoldier, data.GetLuaParams() });
         }
         /// <summary>
         /// 发送创建士兵请求 -- C#
@@ -102,7 +103,7 @@ namespace Bow.Network
         /// <param name="data"></param>
         internal void SendCreateSoldier(CreateSoldierCSData data)
         {
-            LuaToCSFunction.CallToLuaFunction("SendFightServerPkg", new object[] { (short)3, (short)1, data.GetLuaParams() });
+            LuaToCSFunction.CallToLuaFunction("SendFightServerPkg", new object[] { (short)FightPackageTypeEnum.Fight, (short)FightTwoPackageTypeEnum.CreateSoldier, data.GetLuaParams() });
         }
 
 
@@ -113,7 +114,7 @@ namespace Bow.Network
 
         internal void SendPlaySkill(UseMagicCSData data)
         {
-            LuaToCSFunction.CallToLuaFunction("SendFightServerPkg", new object[] { (short)3, (short)6, data.GetLuaParams() });
+            LuaToCSFunction.CallToLuaFunction("SendFightServerPkg", new object[] { (short)FightPackageTypeEnum.Fight, (short)FightTwoPackageTypeEnum.UseMagic, data.GetLuaParams() });
         }
 
         /// <summary>
@@ -122,7 +123,7 @@ namespace Bow.Network
         /// <param name="data"></param>
         internal void SendCreateGuard(CreateGuardCSData data)
         {
-            LuaToCSFunction.CallToLuaFunction("SendFightServerPkg", new object[] { (short)3, (short)11, data.GetLuaParams() });
+            LuaToCSFunction.CallToLuaFunction("SendFightServerPkg", new object[] { (short)FightPackageTypeEnum.Fight, (short)FightTwoPackageTypeEnum.CreateGuard, data.GetLuaParams() });
         }
 
         /// <summary>
@@ -131,7 +132,7 @@ namespace Bow.Network
         /// <param name="data"></param>
         internal void SendUpGuard(UpGuardCSData data)
         {
-            LuaToCSFunction.CallToLuaFunction("SendFightServerPkg", new object[] { (short)3, (short)5, data.GetLuaParams() });
+            LuaToCSFunction.CallToLuaFunction("SendFightServerPkg", new object[] { (short)FightPackageTypeEnum.Fight, (short)FightTwoPackageTypeEnum.UpGuard, data.GetLuaParams() });
         }
 
         /// <summary>
@@ -140,7 +141,7 @@ namespace Bow.Network
         /// <param name="data"></param>
         internal void SendRemoveGuard(DelGuardCSData data)
         {
-            LuaToCSFunction.CallToLuaFunction("SendFightServerPkg", new object[] { (short)3, (short)4, data.GetLuaParams() });
+            LuaToCSFunction.CallToLuaFunction("SendFightServerPkg", new object[] { (short)FightPackageTypeEnum.Fight, (short)FightTwoPackageTypeEnum.RemoveGuard, data.GetLuaParams() });
         }
 
 

@@ -218,11 +218,11 @@ namespace Bow.Network
         /// Each count is given both to the remaining-number display and to the limit count for the
         /// soldier's kind.
         /// </summary>
-        private void UpdateSoldierCount(Dictionary<int, int> dictionary)
+        private void UpdateSoldierCount(Dictionary<int, int> soldierCounts)
         {
-            if (dictionary == null)
+            if (soldierCounts == null)
                 return;
-            foreach (KeyValuePair<int, int> item in dictionary)
+            foreach (KeyValuePair<int, int> item in soldierCounts)
             {
                 SoldierInfo info = DataManager.Instance.GetSoldierInfoById(item.Key, GetObjectWay.Find);
                 GUIManager.Instance.BattleUI.UpdateSoldierLeaveNum((global::PublicData.Player.SoldierType)info.SoldierType, info.Id, item.Value);

@@ -40,12 +40,12 @@ namespace Bow.Network
 
         private RemoveGuardSCData TransferLuaTableToSCData(LuaTable luaTable)
         {
-            RemoveGuardSCData Data = new RemoveGuardSCData();
-            Data.RemoveMode = Convert.ToInt32(luaTable["RemoveMode"]);
-            Data.GoldNum = Convert.ToInt32(luaTable["GoldNum"]);
-            Data.GuardId = Convert.ToInt32(luaTable["GuardId"]);
-            Data.LivingId = Convert.ToInt32(luaTable["LivingId"]);
-            return Data;
+            RemoveGuardSCData data = new RemoveGuardSCData();
+            data.RemoveMode = Convert.ToInt32(luaTable["RemoveMode"]);
+            data.GoldNum = Convert.ToInt32(luaTable["GoldNum"]);
+            data.GuardId = Convert.ToInt32(luaTable["GuardId"]);
+            data.LivingId = Convert.ToInt32(luaTable["LivingId"]);
+            return data;
         }
     }
 }

@@ -14,12 +14,12 @@ namespace Bow.Network
         /// found here also has a server type.
         /// </summary>
         private Dictionary<BaseClient, AbstractEnumList> m_pkgListDic;
-        private Dictionary<BaseClient, ClientType> m_codeDic;
+        private Dictionary<BaseClient, ClientType> m_clientTypeDic;
 
         public SocketReceived()
         {
             m_pkgListDic = new Dictionary<BaseClient, AbstractEnumList>();
-            m_codeDic = new Dictionary<BaseClient, ClientType>();
+            m_clientTypeDic = new Dictionary<BaseClient, ClientType>();
         }
 
         /// <summary>
@@ -28,7 +28,7 @@ namespace Bow.Network
         internal void AddAbstractList(BaseClient client, Type enumType, ClientType serverID)
         {
             m_pkgListDic.Add(client, new AbstractEnumList(enumType, typeof(PackageTypeAttribute)));
-            m_codeDic.Add(client, serverID);
+            m_clientTypeDic.Add(client, serverID);
         }
 
         public void OnRecvPacket(Packet pkg, BaseClient client, BaseServer server)
@@ -43,7 +43,7 @@ namespace Bow.Network
                     // The sub-code stays 0 for Main and Chat packets, and for Fight packets whose
                     // code is not 3.
                     byte thirdCode = 0;
-                    switch (m_codeDic[client])
+                    switch (m_clientTypeDic[client])
                     {
                         case ClientType.Build:
                             thirdCode = pkg.ReadByte();
@@ -59,7 +59,7 @@ namespace Bow.Network
                     // The payload is read after the sub-code byte, in the order the send side
                     // writes them.
                     byte[] data = pkg.ReadBytes();
-                    LuaFramework.Util.CallMethod("SocketReceive", "OnRecvPacket", m_codeDic[client].GetHashCode(), pkg.Code, thirdCode, new LuaByteBuffer(data));
+                    LuaFramework.Util.CallMethod("SocketReceive", "OnRecvPacket", m_clientTypeDic[client].GetHashCode(), pkg.Code, thirdCode, new LuaByteBuffer(data));
                 });
             }
         }
@@ -69,12 +69,12 @@ namespace Bow.Network
         /// </summary>
         public void HandleFightPkgFromLua(int firstCode, int secondCode, LuaTable luaTable)
         {
-            foreach (KeyValuePair<BaseClient, ClientType> pair in m_codeDic)
+            foreach (KeyValuePair<BaseClient, ClientType> pair in m_clientTypeDic)
             {
                 if (pair.Value == ClientType.Fight)
                 {
-                    PackageTypeAttribute pkg = m_pkgListDic[pair.Key].GetAttribute(firstCode) as PackageTypeAttribute;
-                    pkg.HandleFightPkgFromLua(secondCode, luaTable);
+                    PackageTypeAttribute handler = m_pkgListDic[pair.Key].GetAttribute(firstCode) as PackageTypeAttribute;
+                    handler.HandleFightPkgFromLua(secondCode, luaTable);
                     break;
                 }
             }

@@ -41,13 +41,13 @@ namespace Bow.Network
             attackData.Place = Convert.ToDouble(luaTable["Place"]);
             attackData.HitIdList = new List<SoldierBeAttackSCData>();
 
-            object[] hitIdTable = (luaTable["HitIdList"] as LuaTable).ToArray();
-            for (int i = 0; i < hitIdTable.Length; i++)
+            object[] hitIdTables = (luaTable["HitIdList"] as LuaTable).ToArray();
+            for (int i = 0; i < hitIdTables.Length; i++)
             {
                 SoldierBeAttackSCData hitData = new SoldierBeAttackSCData();
-                LuaTable hitIDTable = hitIdTable[i] as LuaTable;
-                hitData.LivingID = Convert.ToInt32(hitIDTable["LivingID"]);
-                hitData.Place = Convert.ToDouble(hitIDTable["Place"]);
+                LuaTable hitTable = hitIdTables[i] as LuaTable;
+                hitData.LivingID = Convert.ToInt32(hitTable["LivingID"]);
+                hitData.Place = Convert.ToDouble(hitTable["Place"]);
                 attackData.HitIdList.Add(hitData);
             }
 
@@ -67,11 +67,11 @@ namespace Bow.Network
                 soldier.EnemyList.Clear();
                 for (int i = 0; i < attackData.HitIdList.Count; i++)
                 {
-                    SoldierContext eSoldier = ScenesManager.Instance.ScenesData.
+                    SoldierContext enemySoldier = ScenesManager.Instance.ScenesData.
                         GetSoldierContextByLivingId(attackData.HitIdList[i].LivingID);
-                    if (eSoldier != null)
+                    if (enemySoldier != null)
                     {
-                        soldier.EnemyList.Add(eSoldier);
+                        soldier.EnemyList.Add(enemySoldier);
                     }
                     else
                     {

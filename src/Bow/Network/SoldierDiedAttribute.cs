@@ -52,17 +52,17 @@ namespace Bow.Network
 
         private DieSoldierSCData TransferLuaTableToSCData(LuaTable luaTable)
         {
-            DieSoldierSCData Data = new DieSoldierSCData();
-            Data.Type = (SoldierType)Convert.ToInt32(luaTable["Type"]);
-            Data.Id = Convert.ToInt32(luaTable["Id"]);
-            Data.Team = Convert.ToInt32(luaTable["Team"]);
-            Data.LivingId = Convert.ToInt32(luaTable["LivingId"]);
-            Data.Gold = Convert.ToInt32(luaTable["Gold"]);
-            Data.Power = Convert.ToInt32(luaTable["Power"]);
+            DieSoldierSCData data = new DieSoldierSCData();
+            data.Type = (SoldierType)Convert.ToInt32(luaTable["Type"]);
+            data.Id = Convert.ToInt32(luaTable["Id"]);
+            data.Team = Convert.ToInt32(luaTable["Team"]);
+            data.LivingId = Convert.ToInt32(luaTable["LivingId"]);
+            data.Gold = Convert.ToInt32(luaTable["Gold"]);
+            data.Power = Convert.ToInt32(luaTable["Power"]);
             // Read but not used by this handler.
-            Data.IsMagicKill = Convert.ToBoolean(luaTable["IsMagicKill"]);
-            Data.Box = Convert.ToInt32(luaTable["Box"]);
-            return Data;
+            data.IsMagicKill = Convert.ToBoolean(luaTable["IsMagicKill"]);
+            data.Box = Convert.ToInt32(luaTable["Box"]);
+            return data;
         }
     }
 }
