@@ -102,9 +102,9 @@ namespace Bow
         /// <summary>
         /// Connected to the main server: Lua's Main starts. Otherwise the retry alert shows.
         /// </summary>
-        private void OnConnectMain(int type, bool flag)
+        private void OnConnectMain(int type, bool connected)
         {
-            if (flag)
+            if (connected)
             {
                 AppFacade.Instance.GetManager<LuaManager>("LuaScriptMgr").StartMain();
             }

@@ -40,17 +40,17 @@ namespace Bow.Animations
         /// </summary>
         static AvatarAction()
         {
-            Dictionary<AvatarActionType, ActionDelegate> list = new Dictionary<AvatarActionType, ActionDelegate>();
-            list.Add(AvatarActionType.MoveBy, MoveBy);
-            list.Add(AvatarActionType.ScaleAdd, ScaleBy);
-            list.Add(AvatarActionType.Callback, Callback);
-            list.Add(AvatarActionType.AnimatorEffect, RunAnimatorEffectProcess);
-            list.Add(AvatarActionType.AttackMoveBy, AttackMoveBy);
-            list.Add(AvatarActionType.CurveMoveBy, RunCurveMoveBy);
-            list.Add(AvatarActionType.GravityMoveBy, RunGravityMoveBy);
-            list.Add(AvatarActionType.AttackGravityBy, RunAttackGravityBy);
-            list.Add(AvatarActionType.RunArrowMoveBy, RunArrowMoveBy);
-            LookupList = list;
+            Dictionary<AvatarActionType, ActionDelegate> lookup = new Dictionary<AvatarActionType, ActionDelegate>();
+            lookup.Add(AvatarActionType.MoveBy, MoveBy);
+            lookup.Add(AvatarActionType.ScaleAdd, ScaleBy);
+            lookup.Add(AvatarActionType.Callback, Callback);
+            lookup.Add(AvatarActionType.AnimatorEffect, RunAnimatorEffectProcess);
+            lookup.Add(AvatarActionType.AttackMoveBy, AttackMoveBy);
+            lookup.Add(AvatarActionType.CurveMoveBy, RunCurveMoveBy);
+            lookup.Add(AvatarActionType.GravityMoveBy, RunGravityMoveBy);
+            lookup.Add(AvatarActionType.AttackGravityBy, RunAttackGravityBy);
+            lookup.Add(AvatarActionType.RunArrowMoveBy, RunArrowMoveBy);
+            LookupList = lookup;
         }
 
 
@@ -110,7 +110,7 @@ namespace Bow.Animations
         {
             Vector3 startPoint = (Vector3) args["startPoint"]; //子弹起点位置
             Vector3 endPoint = (Vector3) args["endPoint"]; //子弹终点位置
-            float bezierTime = (float) args["duration"];
+            float duration = (float) args["duration"];
 
             Vector3 initialPosition = startPoint;
             // Offset from the start so the first facing direction is never a zero vector.
@@ -132,10 +132,10 @@ namespace Bow.Animations
 
             float timePlus = RandomUtility.Range(-50f, 0f) / 100f;
             float totalTime = 1f + timePlus;
-            while (BezierTime < bezierTime)
+            while (BezierTime < duration)
             {
                 BezierTime += Time.deltaTime;
-                float percent = BezierTime / bezierTime;
+                float percent = BezierTime / duration;
                 // B(t) = (1-t)²P0 + 2t(1-t)P1 + t²P2. At t = 0.5 this is 0.25·start + 0.5·control
                 // + 0.25·end. z is forced to 0.
                 CurveX = (1 - percent) * (1 - percent) * StartPointX + 2 * percent * (1 - percent) * ControlPointX +
@@ -255,12 +255,12 @@ namespace Bow.Animations
             // Snapped here because the loop ends on the last frame before the time runs out.
             el.gameObject.transform.localPosition = endPoint;
             //还原
-            bool resetFlag = false;
+            bool resetRotation = false;
             if (args.Contains("resetRotation"))
             {
-                resetFlag = (bool) args["resetRotation"];
+                resetRotation = (bool) args["resetRotation"];
             }
-            if (resetFlag)
+            if (resetRotation)
             {
                 el.gameObject.transform.localRotation = Quaternion.identity;
             }

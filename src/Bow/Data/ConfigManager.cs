@@ -22,7 +22,7 @@ namespace Bow.Data
         public float SoldierRightPosX = 8.506f;
         public float DragonRightPosX = 7.46f;
         public bool VibrationFlag = true;//是否开启震动
-        private static WebClient c = new WebClient();
+        private static WebClient m_webClient = new WebClient();
 
         private bool m_reconnectFlag;
         public bool ReconnectFlag
@@ -298,7 +298,7 @@ namespace Bow.Data
             string url = AppConst.LogUrl + Instance.Uuid + "|" + eventKey + "|" + Time.time;
             // DownloadString blocks until the reply arrives, so this coroutine stalls the frame it
             // runs in; the response is discarded.
-            c.DownloadString(url);
+            m_webClient.DownloadString(url);
             yield return null;
         }
 

@@ -185,10 +185,10 @@ namespace Bow.Data
         }
         internal string GetLanguageByParams(string key, string[] paras)
         {
-            string getStr = m_tableMgr.LanguageData.LanguageDic[key];
+            string text = m_tableMgr.LanguageData.LanguageDic[key];
             for (int i = 0; i < paras.Length; i++)
             {
-                int index = getStr.IndexOf("|NUMBER|");
+                int index = text.IndexOf("|NUMBER|");
                 if (index < 0)
                 {
                     break;
@@ -197,9 +197,9 @@ namespace Bow.Data
                 // slots in order. For example, "Deal |NUMBER| to |NUMBER|" with ["5","3"] gives
                 // "Deal 5 to 3". Extra parameters are dropped, and unfilled slots stay as
                 // "|NUMBER|".
-                getStr = getStr.Substring(0, index) + paras[i] + getStr.Substring(index + "|NUMBER|".Length);
+                text = text.Substring(0, index) + paras[i] + text.Substring(index + "|NUMBER|".Length);
             }
-            return getStr;
+            return text;
         }
 
         #endregion

@@ -180,12 +180,12 @@ namespace Bow.Data
         /// <summary>
         /// 根据Team获取活体所属的阵营
         /// </summary>
-        internal BattleCamp GetPlayerCampByTeam(int teamTemp)
+        internal BattleCamp GetPlayerCampByTeam(int team)
         {
             // Linear search over at most two entries; returns BattleCamp.None for an unknown team.
             foreach (var pair in m_campTeam)
             {
-                if (pair.Value ==  teamTemp)
+                if (pair.Value ==  team)
                 {
                     return pair.Key;
                 }

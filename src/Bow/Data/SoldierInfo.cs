@@ -238,12 +238,12 @@ namespace Bow.Data
                     // Expects "x,y,z" in hundredths, so "150,80,-20" gives (1.5, 0.8, -0.2). Fewer
                     // than three parts throws IndexOutOfRangeException, and parts past the third
                     // are ignored.
-                    string[] str = value.Split(',');
+                    string[] parts = value.Split(',');
                     // float.Parse uses the current culture and throws FormatException on a
                     // non-number, leaving AttackPos unchanged.
-                    float x = float.Parse(str[0]) / 100;
-                    float y = float.Parse(str[1]) / 100;
-                    float z = float.Parse(str[2]) / 100;
+                    float x = float.Parse(parts[0]) / 100;
+                    float y = float.Parse(parts[1]) / 100;
+                    float z = float.Parse(parts[2]) / 100;
 
                     // Written only when all three parts parse.
                     AttackPos = new Vector3(x, y, z);

@@ -73,12 +73,12 @@ namespace Bow.LuaToCS
         /// Releases a view loaded from a bundle: destroys its object and unloads the assets no
         /// longer used (views and atlases come from Resources here, so nothing else is held).
         /// </summary>
-        public static void UnloadAssetBundle(GameObject obj, string bundleName, bool unloadAll, string atlasName)
+        public static void UnloadAssetBundle(GameObject view, string bundleName, bool unloadAll, string atlasName)
         {
-            if (obj != null)
+            if (view != null)
             {
-                obj.transform.parent = null;
-                Object.DestroyImmediate(obj);
+                view.transform.parent = null;
+                Object.DestroyImmediate(view);
             }
             Resources.UnloadUnusedAssets();
         }
@@ -102,9 +102,9 @@ namespace Bow.LuaToCS
         /// <summary>
         /// Starts (true) or ends (false) the main camera's entry zoom.
         /// </summary>
-        public static void SetCameraScaleMove(bool flag)
+        public static void SetCameraScaleMove(bool isEnterMain)
         {
-            ConfigManager.Instance.IsEnterMain = flag;
+            ConfigManager.Instance.IsEnterMain = isEnterMain;
         }
         #endregion
     }

@@ -58,29 +58,29 @@ namespace Bow.Scene
             BattleCamp camp = ScenesManager.Instance.ScenesData.GetPlayerCampByTeam(team);
             // The object is renamed with its LivingId so pooled copies of the same prefab can be
             // told apart in the hierarchy.
-            GameObject obj =  ObjectPoolManager.Instance.LoadObjectByName(PrefabsName.Soldier + info.TroopsAnimation, transform.parent, false);
-            obj.name = obj.name + "_" + info.LivingId;
+            GameObject soldier =  ObjectPoolManager.Instance.LoadObjectByName(PrefabsName.Soldier + info.TroopsAnimation, transform.parent, false);
+            soldier.name = soldier.name + "_" + info.LivingId;
             //根据兵种类型放置兵
             if (info.SoldierType == (int)SoldierType.Common || info.SoldierType == (int)SoldierType.SpecialUnit)
             {
                 // Common and special units always spawn at the right-hand X; types not matched
                 // below keep whatever position the pool gave them.
-                obj.transform.position = new Vector3(ConfigManager.Instance.SoldierRightPosX, -2.7f, -1);
+                soldier.transform.position = new Vector3(ConfigManager.Instance.SoldierRightPosX, -2.7f, -1);
             }
             else if (info.SoldierType == (int)SoldierType.Dragon)
             {
                 AudioManager.Instance.Play(AudioName.DragonAppear, true);
-                obj.transform.position = new Vector3(ConfigManager.Instance.DragonRightPosX, 1.03f, -1);
+                soldier.transform.position = new Vector3(ConfigManager.Instance.DragonRightPosX, 1.03f, -1);
             }
             else if (info.SoldierType == (int)SoldierType.Guard)
             {
-                obj.transform.position = ConfigManager.Instance.GuardPosVec[posIndex];
-                ObjectUtil.AddComponent<DelGuardScript>(obj);
+                soldier.transform.position = ConfigManager.Instance.GuardPosVec[posIndex];
+                ObjectUtil.AddComponent<DelGuardScript>(soldier);
             }
-            SoldierContext context = ObjectUtil.AddComponent<SoldierContext>(obj);
+            SoldierContext context = ObjectUtil.AddComponent<SoldierContext>(soldier);
             context.SetSoldierInfo(camp, info, info.LivingId);
             //添加Buff状态
-            var box  = ObjectUtil.AddComponent<Bow.Soldier.BuffEffectIconGrid>(obj);
+            ObjectUtil.AddComponent<Bow.Soldier.BuffEffectIconGrid>(soldier);
             // The context is registered only after SetSoldierInfo, so lookups by LivingId never
             // see a context without its info.
             ScenesManager.Instance.ScenesData.AddSoldierContext(camp, context);
@@ -314,17 +314,17 @@ namespace Bow.Scene
         /// </summary>
         internal float GetSkillBallOffX(BattleCamp camp, SoldierAction soldierAction, float speed)
         {
-            float posX = 0f;
-            int flag = camp == BattleCamp.Self ? -1 : 1;
+            float offX = 0f;
+            int direction = camp == BattleCamp.Self ? -1 : 1;
             if (soldierAction != SoldierAction.Walk)
             {
-                posX = 0;
+                offX = 0;
             }
             else
             {
-                posX = (SkillBallScript.BALLDROPPED_TIME / Time.fixedDeltaTime) * speed / 10000f * flag;
+                offX = (SkillBallScript.BALLDROPPED_TIME / Time.fixedDeltaTime) * speed / 10000f * direction;
             }
-            return posX;
+            return offX;
         }
 
         void OnDestroy()

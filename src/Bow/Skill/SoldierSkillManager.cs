@@ -36,11 +36,11 @@ namespace Bow.Skill{
 	        }
             if (context.Info.SoldierType==(byte)SolderiType.Pikeman||context.Info.SoldierType==(byte)SolderiType.Swordsman)
             {
-                Dictionary<int, SoldierEffectSCData> disc = Bow.Scene.ScenesManager.Instance.ScenesData.GetKnightBuffDicByTeam(team);
-                if (disc!=null)
+                Dictionary<int, SoldierEffectSCData> knightBuffDic = Bow.Scene.ScenesManager.Instance.ScenesData.GetKnightBuffDicByTeam(team);
+                if (knightBuffDic!=null)
                 {
                     BuffEffectIconGrid effGrid =  context.GetComponent<BuffEffectIconGrid>();
-                    foreach (KeyValuePair<int, SoldierEffectSCData> kv in disc)
+                    foreach (KeyValuePair<int, SoldierEffectSCData> kv in knightBuffDic)
                     {
                         // Only entries still marked as added change stats and show icons. Removed
                         // entries are skipped.
@@ -144,10 +144,10 @@ namespace Bow.Skill{
 
         /// <summary>
         /// Converts a buff value to the signed amount passed to the Update calls. For BasePercent
-        /// the value is in parts per 10000 of proValue, so base 500 with 1500 gives 500 * 1500 /
+        /// the value is in parts per 10000 of baseValue, so base 500 with 1500 gives 500 * 1500 /
         /// 10000 = 75. Any other add type passes the value through unchanged.
         /// </summary>
-        int GetAddNumByAddType(bool isAdd,EffectAddValueType addType,int proValue,int percentValue)
+        int GetAddNumByAddType(bool isAdd,EffectAddValueType addType,int baseValue,int percentValue)
         {
             int addNum = percentValue;
             if (isAdd)
@@ -156,13 +156,13 @@ namespace Bow.Skill{
                 {
                     // The product is formed before dividing, so integer truncation happens once.
                     // Small bases or percentages can round down to 0.
-                    addNum=  proValue * percentValue / 10000;
+                    addNum=  baseValue * percentValue / 10000;
                 }
             }else
             {
                 if (addType == EffectAddValueType.BasePercent)
                 {
-                    addNum = proValue * percentValue / 10000;
+                    addNum = baseValue * percentValue / 10000;
                 }
                 // Removal uses the same magnitude negated, so a removal exactly undoes the
                 // matching add (75 becomes -75).

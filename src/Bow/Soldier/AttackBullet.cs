@@ -89,10 +89,10 @@ namespace Bow.Soldier
             m_effect.SetActive(false);
         }
 
-        void OnTriggerEnter(Collider info)
+        void OnTriggerEnter(Collider other)
         {
             // Anything without a SoldierContext is treated as the castle.
-            m_enemyContext = info.gameObject.GetComponent<SoldierContext>();
+            m_enemyContext = other.gameObject.GetComponent<SoldierContext>();
 
             if (m_enemyContext != null)
             {

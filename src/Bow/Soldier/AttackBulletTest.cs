@@ -80,11 +80,11 @@ namespace Bow.Soldier
             m_landingTask = null;
         }
 
-        void OnTriggerEnter(Collider info)
+        void OnTriggerEnter(Collider other)
         {
             m_bMove = false;
             // The effect runs as a Task so it continues after the trigger callback returns.
-            Task a = new Task(ShowBeAttackEffect(), true);
+            Task effectTask = new Task(ShowBeAttackEffect(), true);
         }
 
         IEnumerator ShowBeAttackEffect()
@@ -92,10 +92,10 @@ namespace Bow.Soldier
             if (m_beAttackEffect == null)
             {
                 string name = "Effect/BeAttackEffect/BeAttack_Boom";
-                GameObject obj = Resources.Load<GameObject>("Prefabs/" + name);
+                GameObject effectPrefab = Resources.Load<GameObject>("Prefabs/" + name);
                 // Loaded straight from Resources and destroyed after one second instead of using
                 // the pool.
-                m_beAttackEffect = (GameObject)Instantiate(obj);
+                m_beAttackEffect = (GameObject)Instantiate(effectPrefab);
                 m_beAttackEffect.transform.parent = EnemyPos.transform.parent;
                 m_beAttackEffect.transform.localScale = Vector3.one;
                 m_beAttackEffect.transform.position = EnemyPos.transform.position;

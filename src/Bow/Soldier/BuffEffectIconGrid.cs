@@ -31,21 +31,21 @@ namespace Bow.Soldier
 
         void SetBuffIconState(string name, bool active)
         {
-            GameObject buQi = m_buffGrid.FindChild(name).gameObject;
+            GameObject buffIcon = m_buffGrid.FindChild(name).gameObject;
             // Inverse of the parent scale keeps icons at constant size when the soldier is scaled
             // or flipped.
-            buQi.transform.localScale = new Vector3(1 / this.transform.localScale.x, 1 / this.transform.localScale.y, 0);
-            buQi.SetActive(active);
+            buffIcon.transform.localScale = new Vector3(1 / this.transform.localScale.x, 1 / this.transform.localScale.y, 0);
+            buffIcon.SetActive(active);
 
             if (active)
             {
-                m_buffList.Add(buQi);
+                m_buffList.Add(buffIcon);
             }
             else
             {
                 // Icons are only shown or hidden, never destroyed, so the list tracks which ones
                 // are visible.
-                m_buffList.Remove(buQi);
+                m_buffList.Remove(buffIcon);
             }
         }
 

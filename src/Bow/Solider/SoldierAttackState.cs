@@ -82,12 +82,12 @@ namespace Bow.Solider
             {
                 if (m_context.AttackParticle == null)
                 {
-                    GameObject attack = ObjectPoolManager.Instance.LoadObjectByName("Effect/" + m_context.Info.AttackEffect,
+                    GameObject attackEffect = ObjectPoolManager.Instance.LoadObjectByName("Effect/" + m_context.Info.AttackEffect,
                         m_context.transform);
                     // Dividing by the parent scale undoes TroopSize and mirroring, so the effect
                     // keeps its own size.
-                    attack.transform.localScale = new Vector3(attack.transform.localScale.x / m_context.transform.localScale.x, attack.transform.localScale.y / m_context.transform.localScale.y, 1f);
-                    m_context.AttackParticle = attack.transform.FindChild("AttackParticle").GetComponent<ParticleSystem>();
+                    attackEffect.transform.localScale = new Vector3(attackEffect.transform.localScale.x / m_context.transform.localScale.x, attackEffect.transform.localScale.y / m_context.transform.localScale.y, 1f);
+                    m_context.AttackParticle = attackEffect.transform.FindChild("AttackParticle").GetComponent<ParticleSystem>();
                     m_context.AttackParticle.gameObject.SetActive(false);
                     m_context.AttackParticle.Stop(true);
                     rever = m_context.transform.localScale.x > 0 ? 1 :-1;
@@ -266,23 +266,23 @@ namespace Bow.Solider
             float attack = 0.0f;
             // EffectIDType 1 matches the enemy's KindType and 2 matches its Id; matching bonuses
             // add up.
-            var list = DataManager.Instance.GetSoldierRestrainInfoListByIdAndKindType(m_context.Info.Id, (int)m_context.Info.KindType);
-            if (list != null)
+            var restrainList = DataManager.Instance.GetSoldierRestrainInfoListByIdAndKindType(m_context.Info.Id, (int)m_context.Info.KindType);
+            if (restrainList != null)
             {
-                for (int i = 0; i < list.Count; i++)
+                for (int i = 0; i < restrainList.Count; i++)
                 {
-                    if (list[i].EffectIDType == 1)
+                    if (restrainList[i].EffectIDType == 1)
                     {
-                        if (list[i].EffectID == (int)enemyInfo.KindType)
+                        if (restrainList[i].EffectID == (int)enemyInfo.KindType)
                         {
-                            attack += GetRestrainInfoAddCount(list[i].CountType, list[i].AddCount, m_context.Info.Attack);
+                            attack += GetRestrainInfoAddCount(restrainList[i].CountType, restrainList[i].AddCount, m_context.Info.Attack);
                         }
                     }
-                    else if (list[i].EffectIDType == 2)
+                    else if (restrainList[i].EffectIDType == 2)
                     {
-                        if (list[i].EffectID == enemyInfo.Id)
+                        if (restrainList[i].EffectID == enemyInfo.Id)
                         {
-                            attack += GetRestrainInfoAddCount(list[i].CountType, list[i].AddCount, m_context.Info.Attack);
+                            attack += GetRestrainInfoAddCount(restrainList[i].CountType, restrainList[i].AddCount, m_context.Info.Attack);
                         }
                     }
                 }

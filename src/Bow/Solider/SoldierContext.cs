@@ -113,11 +113,11 @@ namespace Bow.Solider
            
             // Mine faces left and is mirrored across x = 0; for example x = 5 becomes -5 and scale
             // x becomes negative.
-            int velocity = m_camp == BattleCamp.Mine ? -1 : 1;
-            transform.position = new Vector3(velocity * transform.position.x, transform.position.y, transform.position.z);
+            int direction = m_camp == BattleCamp.Mine ? -1 : 1;
+            transform.position = new Vector3(direction * transform.position.x, transform.position.y, transform.position.z);
             // TroopSize is a percentage; 150 gives a scale of 1.5 on both axes, with the sign of x
             // taken from the camp.
-            transform.localScale = new Vector3(velocity * info.TroopSize / 100f, (info.TroopSize) / 100f , 0f);
+            transform.localScale = new Vector3(direction * info.TroopSize / 100f, (info.TroopSize) / 100f , 0f);
             
             if (info.SoldierType != (int)SoldierType.Hero)
             {
@@ -155,11 +155,11 @@ namespace Bow.Solider
         /// Collision-driven fighting runs only in new-player mode; otherwise state changes come
         /// from outside calls.
         /// </summary>
-        private void OnCollisionEnter(Collision info)
+        private void OnCollisionEnter(Collision collision)
         {
             if (ConfigManager.Instance.IsNewPlayer)
             {
-                SoldierContext soldierContext = info.gameObject.GetComponent<SoldierContext>();
+                SoldierContext soldierContext = collision.gameObject.GetComponent<SoldierContext>();
                 if (soldierContext != null)
                 {
                     if (m_camp == soldierContext.Camp)
@@ -205,7 +205,7 @@ namespace Bow.Solider
                     }
                 }
 
-                BattleCastleScript battleCastle = info.gameObject.GetComponent<BattleCastleScript>();
+                BattleCastleScript battleCastle = collision.gameObject.GetComponent<BattleCastleScript>();
                 if (battleCastle != null)
                 {
                     if (battleCastle.CastleInfo.Camp != m_camp)
@@ -218,13 +218,13 @@ namespace Bow.Solider
             }
         }
 
-        private void OnCollisionExit(Collision info)
+        private void OnCollisionExit(Collision collision)
         {
             // When contact ends the unit walks again, except a Build unit leaving an enemy, which
             // stays where it is.
             if (ConfigManager.Instance.IsNewPlayer && m_info.SoldierType  != (int) SoldierType.Hero)
             {
-                SoldierContext soldierContext = info.gameObject.GetComponent<SoldierContext>();
+                SoldierContext soldierContext = collision.gameObject.GetComponent<SoldierContext>();
                 
                 if (soldierContext != null && soldierContext.Info.SoldierType != (int)SoldierType.Hero)
                 {
@@ -365,8 +365,8 @@ namespace Bow.Solider
             {
                 if (m_beAttackParticle == null)
                 {
-                    GameObject attack = ObjectPoolManager.Instance.LoadObjectByName(m_info.BeAttackEffect, transform);
-                    m_beAttackParticle = attack.GetComponent<ParticleSystem>();
+                    GameObject effect = ObjectPoolManager.Instance.LoadObjectByName(m_info.BeAttackEffect, transform);
+                    m_beAttackParticle = effect.GetComponent<ParticleSystem>();
                     // The hit effect is created once per object and kept, so later hits only
                     // replay it.
                     m_beAttackParticle.transform.localPosition = new Vector3(-1f, 2.94f, 0f);
@@ -376,11 +376,11 @@ namespace Bow.Solider
             }
         }
 
-        private void SetBeAttackActive(bool flag)
+        private void SetBeAttackActive(bool active)
         {
             if (m_beAttackParticle != null)
             {
-                m_beAttackParticle.gameObject.SetActive(flag);
+                m_beAttackParticle.gameObject.SetActive(active);
             }
         }
 

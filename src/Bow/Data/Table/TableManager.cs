@@ -57,11 +57,11 @@ namespace Bow.Data.Table
             // that is not a TextAsset, gives null and throws NullReferenceException here.
             bytes = (Resources.Load("Tables/" + fileName) as TextAsset).bytes;
 
-            T deserialize = JsonHelper.JsonParseClass<T>(bytes);
+            T table = JsonHelper.JsonParseClass<T>(bytes);
             // The maps are built before the table is returned, so callers never get a table
             // without them.
-            deserialize.TransforListData();
-            return deserialize;
+            table.TransforListData();
+            return table;
         }
     }
 }

@@ -25,11 +25,11 @@ namespace Bow.Scripts.Data
 			this.BeAttackEffect = bullet.BeAttackEffect;
 			// FirePos must be "x,y,z" in hundredths, for example "10,20,0" gives (0.1, 0.2, 0);
 			// fewer parts throw.
-			string[] array = bullet.FirePos.Split(new char[]
+			string[] parts = bullet.FirePos.Split(new char[]
 			{
 				','
 			});
-			this.FirePos = new Vector3(float.Parse(array[0]) / 100f, float.Parse(array[1]) / 100f, float.Parse(array[2]) / 100f);
+			this.FirePos = new Vector3(float.Parse(parts[0]) / 100f, float.Parse(parts[1]) / 100f, float.Parse(parts[2]) / 100f);
 		}
 
 		public int ID;
