@@ -13,7 +13,7 @@ public class BattleCameraMove : MonoBehaviour
 	private void Start()
 	{
 		this.m_camera = base.transform.GetComponent<Camera>();
-		this.SetCameraSize(this.m_camera);
+		this.SetAdjustor(this.m_camera);
 		// The top-right screen corner in world space; its x is half the visible width when the
 		// camera is centred at x = 0.
 		this.m_screenSize = this.m_camera.ScreenToWorldPoint(new Vector2((float)Screen.width, (float)Screen.height));
@@ -104,7 +104,7 @@ public class BattleCameraMove : MonoBehaviour
 	/// Only Adjustor is set here; the camera size itself is not changed. Example: aspect 1.333
 	/// against 1.6 gives 1.6 / 1.333 = 1.2.
 	/// </summary>
-	private void SetCameraSize(Camera camera)
+	private void SetAdjustor(Camera camera)
 	{
 		float adjustor = 0f;
 		float baseAspect = 1.6f;

@@ -106,7 +106,7 @@ namespace Bow.UI
         /// Type 3 takes its cost from the upgrade table keyed by the current Id. It returns 0 when
         /// no row is found, which hides the gold label.
         /// </summary>
-        int SetCostGoldNum()
+        int GetCostGoldNum()
         {
             int costGold = 0;
             if (m_info.SoldierType == (int)PublicData.Player.SoldierType.Guard)//守卫
@@ -232,7 +232,7 @@ namespace Bow.UI
         //更新升级所需金币
         internal void UpdateSoldierUpGold()
         {
-            m_costGold = SetCostGoldNum();
+            m_costGold = GetCostGoldNum();
             if (m_costGold > 0)
             {
                 m_upgradeGold.gameObject.SetActive(true);
